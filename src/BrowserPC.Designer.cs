@@ -180,7 +180,7 @@ namespace ALRITRA
             this.HideOnClose = true;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "BrowserPC";
-            this.ShowHint = WeifenLuo.WinFormsUI.DockState.DockLeftAutoHide;
+            this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockLeftAutoHide;
             this.TabText = "Flights";
             this.Text = "Flights";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.BrowserPC_FormClosing);

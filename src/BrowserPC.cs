@@ -4,7 +4,7 @@ using System.IO;
 
 namespace ALRITRA
 {
-    public partial class BrowserPC : WeifenLuo.WinFormsUI.DockContent
+    public partial class BrowserPC : WeifenLuo.WinFormsUI.Docking.DockContent
     {
         private delegate void RefreshTreeDelegate(NType Type);
 

@@ -201,7 +201,7 @@ namespace ALRITRA
         {
             get {
                 int elev = m_Elevation; 
-                if (Form1.wpConfig.Units.Altitude == altUnits.m) 
+                if (Form1.wpConfig.Units.Altitude == UNITS_ALTITUDE.meters) 
                     elev = (int)(elev * 0.30480370641307);
                 return string.Format("{0} {1}", elev, Form1.wpConfig.Units.Altitude);
             }
@@ -220,7 +220,7 @@ namespace ALRITRA
             // 1524 m.
             float _ft = 1.0f;
             string unit = "ft";
-            if (Form1.wpConfig.Units.Distance == distanceUnits.meter)
+            if (Form1.wpConfig.Units.Distance == UNITS_DISTANCE.KM)
             {
                 _ft = 3.2808f;
                 unit = "m";

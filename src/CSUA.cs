@@ -532,7 +532,7 @@ namespace ALRITRA
 
             if (!AvDb.suaConfig.ShowUserSua)
                 if (fUserSua) return labelRect;
-            if (!AvDb.suaConfig.ShowWinPilotSua)
+            if (!AvDb.suaConfig.ShowZentaNixSua)
                 if (!fUserSua) return labelRect;
 
             bool showTextAndIcon = drawArgs.WorldCamera.Altitude <= 350000;

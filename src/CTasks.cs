@@ -8,11 +8,10 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Xml.Schema;
 using Microsoft.DirectX.Direct3D;
+using Font = System.Drawing.Font;
 using Microsoft.DirectX;
-using WorldWind.VisualControl;
 
 using CS;
-using CS.CSMath;
 
 namespace ALRITRA
 {
@@ -528,7 +527,7 @@ namespace ALRITRA
             COORDINATE prevCoords = waypoints[waypoints.Count - 1].Position;
             Vector3 prevPosition = waypoints[waypoints.Count - 1].positionV3;
 
-            COORDINATE mouseCoords;  //mouse pointer coords
+            COORDINATE mouseCoords = new COORDINATE();  //mouse pointer coords
             mouseCoords.dLat = lat.Degrees; mouseCoords.dLon = lon.Degrees;
 
 
@@ -853,7 +852,7 @@ namespace ALRITRA
 
             double rCourseCB = Tools.TrueCourse(C1, C2);
 
-            COORDINATE Mid;
+            COORDINATE Mid = new COORDINATE();
             Mid.dLat = (C1.dLat + C2.dLat) / 2;
             Mid.dLon = (C1.dLon + C2.dLon) / 2;
 

@@ -3,9 +3,7 @@ namespace ALRITRA
     using System;
     using System.Windows.Forms;
     using System.IO;
-    using World.QuadTree;
     using System.ComponentModel;
-    using World.ElevationModel;
 
     using System.Collections.Generic;
 

@@ -69,7 +69,7 @@ namespace ALRITRA
                 int elev = _Elev;
                 // Feet to metres only for display, rounded to the nearest metre; e.g. 1000 ft
                 // shows as "305 m".
-                if (Form1.wpConfig.Units.Altitude == altUnits.m) elev = (int)Math.Round(elev * 0.30480370641307);
+                if (Form1.wpConfig.Units.Altitude == UNITS_ALTITUDE.meters) elev = (int)Math.Round(elev * 0.30480370641307);
                 return string.Format("{0} {1}", elev, Form1.wpConfig.Units.Altitude);
             }
             // Empty setter keeps the property editable in a property grid without changing the

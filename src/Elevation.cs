@@ -2,11 +2,8 @@ using System.Xml.Serialization;
 using WorldWind;
 using WorldWind.Terrain;
 using WorldWind.Net;
-using WorldWindow;
 using Microsoft.DirectX.Direct3D;
-using WorldWind.VisualControl;
 using WorldWind.Net.Wms;
-using WorldWind.PluginEngine;
 using WorldWind.Renderable;
 
 namespace ALRITRA {

@@ -7,8 +7,8 @@ using System.Windows.Forms;
 using Microsoft.DirectX.Diagnostics;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using WP.Properties;
-using WeifenLuo.WinFormsUI;
+using ALRITRA.Properties;
+using WeifenLuo.WinFormsUI.Docking;
 using System.Diagnostics;
 
 namespace ALRITRA
@@ -53,7 +53,7 @@ namespace ALRITRA
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
-        private WeifenLuo.WinFormsUI.DockPanel dockPanel;
+        private WeifenLuo.WinFormsUI.Docking.DockPanel dockPanel;
         private System.Windows.Forms.ToolStripMenuItem viewToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem openToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem refreshAllDrivesToolStripMenuItem;
@@ -160,7 +160,7 @@ namespace ALRITRA
 			this.helpToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
 			this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripContainer1 = new System.Windows.Forms.ToolStripContainer();
-			this.dockPanel = new WeifenLuo.WinFormsUI.DockPanel();
+			this.dockPanel = new WeifenLuo.WinFormsUI.Docking.DockPanel();
 			this.toolStrip2 = new System.Windows.Forms.ToolStrip();
 			this.toolStripZoomIn = new System.Windows.Forms.ToolStripButton();
 			this.toolStripZoomOut = new System.Windows.Forms.ToolStripButton();

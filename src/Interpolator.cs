@@ -1,11 +1,8 @@
 using System;
-using WorldWind.VisualControl;
 using Microsoft.DirectX;
 using System.Windows.Forms;
 
-using LogManager;
-using TrackExplorer;
-using Geosoft.GX.DgnNative;
+using static ALRITRA.LogManager;
 
 namespace ALRITRA
 {

@@ -7,7 +7,7 @@ using WorldWind.Renderable;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
-using LogManager;
+using static ALRITRA.LogManager;
 
 namespace ALRITRA
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using System.Xml.Schema;
-using WindowsApplication8;
 
 namespace ALRITRA
 {
@@ -34,10 +33,10 @@ namespace ALRITRA
         int selectedFlightIx;
         public int selectedColoringIx;
         WorldWind.WorldWindow worldWindow;
-        WeifenLuo.WinFormsUI.DockPanel dockPanel;
+        WeifenLuo.WinFormsUI.Docking.DockPanel dockPanel;
         string sModel;
 
-        public LogManager(ToolStripComboBox btnColoring, ToolStripComboBox btnFiles, DataGridView flightGridView, WorldWind.WorldWindow worldWindow, WeifenLuo.WinFormsUI.DockPanel dockPanel, string sModel)
+        public LogManager(ToolStripComboBox btnColoring, ToolStripComboBox btnFiles, DataGridView flightGridView, WorldWind.WorldWindow worldWindow, WeifenLuo.WinFormsUI.Docking.DockPanel dockPanel, string sModel)
         {
             this.dockPanel = dockPanel;
             this.worldWindow = worldWindow;
@@ -236,7 +235,7 @@ namespace ALRITRA
             lOG.TimeZone = lOG.stats.tz;
 
 
-            lOG.stats.Show(dockPanel, WeifenLuo.WinFormsUI.DockState.Document);
+            lOG.stats.Show(dockPanel, WeifenLuo.WinFormsUI.Docking.DockState.Document);
             lOG.log.ShowFirstFix();
             if (Log.logColoring == LogColoring.SEGMENTS)
             {
@@ -275,7 +274,7 @@ namespace ALRITRA
                 }
                 else
                 {
-                    logData.stats.Show(dockPanel, WeifenLuo.WinFormsUI.DockState.Document);
+                    logData.stats.Show(dockPanel, WeifenLuo.WinFormsUI.Docking.DockState.Document);
                 }
             }
         }

@@ -7,7 +7,6 @@ using System.Globalization;
 using WorldWind;
 using WorldWind.Camera;
 using WorldWind.Renderable;
-using WorldWind.VisualControl;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;

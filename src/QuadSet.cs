@@ -1,5 +1,4 @@
 using System.Collections;
-using WorldWind.VisualControl;
 using Microsoft.DirectX.Direct3D;
 using WorldWind;
 using Microsoft.DirectX;

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 
 using Microsoft.DirectX.Direct3D;
-using ZentaNix;
 using System.IO;
 
 namespace ALRITRA {

@@ -143,7 +143,7 @@ namespace ALRITRA
                                     if (!AvDb.suaConfig.ShowUserSua)
                                         if (S.fUserSua) continue;
 
-                                    if (!AvDb.suaConfig.ShowWinPilotSua)
+                                    if (!AvDb.suaConfig.ShowZentaNixSua)
                                         if (!S.fUserSua) continue;
 
                                     // Only airspaces whose world bounding box intersects the view

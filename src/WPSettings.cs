@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 using System.Drawing;
 using WorldWind.Renderable;
-using OLC;
+using static ALRITRA.OLC;
 
 namespace ALRITRA
 {

@@ -7,7 +7,6 @@ using WorldWind.Net;
 using System.Windows.Forms;
 using System.Diagnostics;
 using Microsoft.Win32;
-using ZentaNix;
 
 namespace ALRITRA {
 	class WebFiles

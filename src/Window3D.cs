@@ -18,7 +18,7 @@ namespace ALRITRA
 	/// Dockable document window that hosts the World Wind globe above the flight grid. The world,
 	/// layers, aircraft and waypoint data are all set up in Load, not in the constructor.
 	/// </summary>
-	public class Window3D : WeifenLuo.WinFormsUI.DockContent
+	public class Window3D : WeifenLuo.WinFormsUI.Docking.DockContent
 	{
 		public WorldWind.WorldWindow worldWindow;
 		public static WorldWindSettings Settings = new WorldWind.WorldWindSettings();
@@ -1240,7 +1240,7 @@ namespace ALRITRA
 			this.Controls.Add(this.splitContainer1);
 			this.HideOnClose = true;
 			this.Name = "Window3D";
-			this.ShowHint = WeifenLuo.WinFormsUI.DockState.Document;
+			this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.Document;
 			this.TabText = "Window 3D";
 			this.Text = "Window3D";
 			this.TopMost = true;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using WorldWind;
 using WorldWind.Renderable;
-using WorldWind.Elevation;
 
 using System.Xml.Serialization;
 using System.Drawing;
@@ -1273,7 +1272,7 @@ namespace ALRITRA
 
             // A record with no ID, or with a type outside the SUA range, is rejected with a
             // message, and parsing goes on with the next record.
-            if ((sua.ID == null) || (sua.suaType >= WpType.VFR_OTHER))
+            if ((sua.ID == null) || (sua.suaType > SUATYPE.SUA_LAST))
             {
                 MessageBox.Show(String.Format("User Airspace syntax error in {0}", openAirFile[iStartLine]));
                 return iLine;
