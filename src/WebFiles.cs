@@ -11,7 +11,7 @@ using Microsoft.Win32;
 namespace ALRITRA {
 	class WebFiles
 	{
-		const string srcSetupFilesDir= "http://www.zentanix.com/3d/Setup/";
+		static public string srcSetupFilesDir= Environment.GetEnvironmentVariable("ALRITRA_SETUP_URL") ?? "http://www.zentanix.com/3d/Setup/";
 		static readonly public string ExePath= Path.GetDirectoryName(Application.ExecutablePath);
 		static readonly public string Path7z		= ExePath + @"\System\7za.exe";
 

@@ -1,0 +1,420 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace ALRITRA
+{
+	/// <summary>
+	/// Stands in for a DockPanelSuite theme package (none is served): the dock panel shows nothing
+	/// until its Theme is set, and a theme must set every factory of its Extender. This one gives
+	/// plain controls: tab strips and captions that draw their texts in system colours, the
+	/// library's own splitters, auto-hide window and dock indicator, and plain drop targets.
+	/// </summary>
+	public class DockTheme : ThemeBase
+	{
+		public DockTheme()
+		{
+			Factories f = new Factories();
+			Extender.AutoHideStripFactory = f;
+			Extender.AutoHideWindowFactory = f;
+			Extender.WindowSplitterControlFactory = f;
+			Extender.DockWindowFactory = f;
+			Extender.DockPaneSplitterControlFactory = f;
+			Extender.DockPaneCaptionFactory = f;
+			Extender.DockPaneStripFactory = f;
+			Extender.DockIndicatorFactory = f;
+			Extender.DockOutlineFactory = f;
+			Extender.PaneIndicatorFactory = f;
+			Extender.PanelIndicatorFactory = f;
+		}
+
+		const int TabPadding = 6;
+
+		class Factories : DockPanelExtender.IAutoHideStripFactory, DockPanelExtender.IAutoHideWindowFactory,
+			DockPanelExtender.IWindowSplitterControlFactory, DockPanelExtender.IDockWindowFactory,
+			DockPanelExtender.IDockPaneSplitterControlFactory, DockPanelExtender.IDockPaneCaptionFactory,
+			DockPanelExtender.IDockPaneStripFactory, DockPanelExtender.IDockIndicatorFactory,
+			DockPanelExtender.IDockOutlineFactory, DockPanelExtender.IPaneIndicatorFactory,
+			DockPanelExtender.IPanelIndicatorFactory
+		{
+			public AutoHideStripBase CreateAutoHideStrip(DockPanel panel) { return new AutoHideStrip(panel); }
+			public DockPanel.AutoHideWindowControl CreateAutoHideWindow(DockPanel panel) { return new AutoHideWindow(panel); }
+			public SplitterBase CreateSplitterControl(ISplitterHost host) { return new WindowSplitter(host); }
+			public DockWindow CreateDockWindow(DockPanel dockPanel, DockState dockState) { return new Window(dockPanel, dockState); }
+			public DockPane.SplitterControlBase CreateSplitterControl(DockPane pane) { return new DockPane.SplitterControlBase(pane); }
+			public DockPaneCaptionBase CreateDockPaneCaption(DockPane pane) { return new Caption(pane); }
+			public DockPaneStripBase CreateDockPaneStrip(DockPane pane) { return new Strip(pane); }
+			public DockPanel.DockDragHandler.DockIndicator CreateDockIndicator(DockPanel.DockDragHandler dockDragHandler) { return new DockPanel.DockDragHandler.DockIndicator(dockDragHandler); }
+			public DockOutlineBase CreateDockOutline() { return new Outline(); }
+			public DockPanel.IPaneIndicator CreatePaneIndicator(ThemeBase theme) { return new Indicator(DockStyle.None); }
+			public DockPanel.IPanelIndicator CreatePanelIndicator(DockStyle style, ThemeBase theme) { return new Indicator(style); }
+		}
+
+		class Window : DockWindow
+		{
+			public Window(DockPanel dockPanel, DockState dockState) : base(dockPanel, dockState) { }
+		}
+
+		/// <summary>The window a hidden panel slides out in: its active pane, the splitter on the inner side.</summary>
+		class AutoHideWindow : DockPanel.AutoHideWindowControl
+		{
+			public AutoHideWindow(DockPanel dockPanel) : base(dockPanel) { }
+
+			protected override void OnLayout(LayoutEventArgs levent)
+			{
+				if (DockState == DockState.DockLeftAutoHide)
+					m_splitter.Dock = DockStyle.Right;
+				else if (DockState == DockState.DockRightAutoHide)
+					m_splitter.Dock = DockStyle.Left;
+				else if (DockState == DockState.DockTopAutoHide)
+					m_splitter.Dock = DockStyle.Bottom;
+				else if (DockState == DockState.DockBottomAutoHide)
+					m_splitter.Dock = DockStyle.Top;
+
+				Rectangle r = DisplayingRectangle;
+				foreach (Control c in Controls)
+				{
+					DockPane pane = c as DockPane;
+					if (pane != null)
+						pane.Bounds = pane == ActivePane ? r : new Rectangle(-r.Width, r.Y, r.Width, r.Height);
+				}
+				base.OnLayout(levent);
+			}
+		}
+
+		class WindowSplitter : SplitterBase
+		{
+			ISplitterHost _host;
+
+			public WindowSplitter(ISplitterHost host)
+			{
+				_host = host;
+			}
+
+			protected override int SplitterSize
+			{
+				get { return _host.DockPanel.Theme.Measures.SplitterSize; }
+			}
+
+			protected override void StartDrag()
+			{
+				_host.DockPanel.BeginDrag(_host, _host.DragControl.RectangleToScreen(Bounds));
+			}
+		}
+
+		/// <summary>The pane's caption: its text on the caption colour.</summary>
+		class Caption : DockPaneCaptionBase
+		{
+			public Caption(DockPane pane) : base(pane)
+			{
+				SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+			}
+
+			protected override int MeasureHeight()
+			{
+				return Font.Height + TabPadding;
+			}
+
+			protected override void OnRefreshChanges()
+			{
+				Invalidate();
+			}
+
+			protected override void OnPaint(PaintEventArgs e)
+			{
+				bool active = DockPane.IsActivated;
+				e.Graphics.FillRectangle(active ? SystemBrushes.ActiveCaption : SystemBrushes.InactiveCaption, ClientRectangle);
+				TextRenderer.DrawText(e.Graphics, DockPane.CaptionText, Font, ClientRectangle,
+					active ? SystemColors.ActiveCaptionText : SystemColors.InactiveCaptionText,
+					TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
+			}
+		}
+
+		/// <summary>The pane's tabs, side by side, each as wide as its text.</summary>
+		class Strip : DockPaneStripBase
+		{
+			public Strip(DockPane pane) : base(pane)
+			{
+				SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+			}
+
+			protected override int MeasureHeight()
+			{
+				// A tool window shows tabs only when it holds more than one panel.
+				if (Appearance == DockPane.AppearanceStyle.ToolWindow && (DockPane.IsAutoHide || Tabs.Count <= 1))
+					return 0;
+				return Font.Height + TabPadding;
+			}
+
+			protected override Rectangle GetTabBounds(Tab tab)
+			{
+				int x = 0;
+				foreach (Tab t in Tabs)
+				{
+					int w = TextRenderer.MeasureText(t.Content.DockHandler.TabText, Font).Width + 2 * TabPadding;
+					if (t.Content == tab.Content)
+						return new Rectangle(x, 0, w, Height);
+					x += w;
+				}
+				return Rectangle.Empty;
+			}
+
+			protected override int HitTest(Point point)
+			{
+				for (int i = 0; i < Tabs.Count; i++)
+					if (GetTabBounds(Tabs[i]).Contains(point))
+						return i;
+				return -1;
+			}
+
+			protected override void EnsureTabVisible(IDockContent content)
+			{
+			}
+
+			public override GraphicsPath GetOutline(int index)
+			{
+				GraphicsPath path = new GraphicsPath();
+				path.AddRectangle(RectangleToScreen(GetTabBounds(Tabs[index])));
+				return path;
+			}
+
+			protected override void OnRefreshChanges()
+			{
+				Invalidate();
+			}
+
+			protected override void OnPaint(PaintEventArgs e)
+			{
+				e.Graphics.FillRectangle(SystemBrushes.ControlDark, ClientRectangle);
+				foreach (Tab tab in Tabs)
+				{
+					Rectangle r = GetTabBounds(tab);
+					bool active = tab.Content == DockPane.ActiveContent;
+					e.Graphics.FillRectangle(active ? SystemBrushes.Window : SystemBrushes.Control, r);
+					e.Graphics.DrawRectangle(SystemPens.ControlDarkDark, r.X, r.Y, r.Width - 1, r.Height - 1);
+					TextRenderer.DrawText(e.Graphics, tab.Content.DockHandler.TabText, Font, r,
+						active ? SystemColors.WindowText : SystemColors.ControlText,
+						TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+				}
+			}
+		}
+
+		/// <summary>The tabs of the hidden panels along the dock panel's edges.</summary>
+		class AutoHideStrip : AutoHideStripBase
+		{
+			static readonly DockState[] States = { DockState.DockTopAutoHide, DockState.DockBottomAutoHide,
+				DockState.DockLeftAutoHide, DockState.DockRightAutoHide };
+
+			public AutoHideStrip(DockPanel panel) : base(panel)
+			{
+				SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+			}
+
+			static bool Vertical(DockState state)
+			{
+				return state == DockState.DockLeftAutoHide || state == DockState.DockRightAutoHide;
+			}
+
+			// Every tab with its rectangle, edge by edge, a gap between panes.
+			IEnumerable<KeyValuePair<Tab, Rectangle>> TabRectangles()
+			{
+				foreach (DockState state in States)
+				{
+					Rectangle strip = GetTabStripRectangle(state);
+					int pos = 0;
+					foreach (Pane pane in GetPanes(state))
+					{
+						foreach (Tab tab in pane.AutoHideTabs)
+						{
+							int len = TextRenderer.MeasureText(tab.Content.DockHandler.TabText, Font).Width + 2 * TabPadding;
+							yield return new KeyValuePair<Tab, Rectangle>(tab, Vertical(state)
+								? new Rectangle(strip.X, strip.Y + pos, strip.Width, len)
+								: new Rectangle(strip.X + pos, strip.Y, len, strip.Height));
+							pos += len;
+						}
+						pos += TabPadding;
+					}
+				}
+			}
+
+			protected override int MeasureHeight()
+			{
+				return Font.Height + TabPadding;
+			}
+
+			protected override Rectangle GetTabBounds(Tab tab)
+			{
+				foreach (KeyValuePair<Tab, Rectangle> t in TabRectangles())
+					if (t.Key.Content == tab.Content)
+						return t.Value;
+				return Rectangle.Empty;
+			}
+
+			protected override IDockContent HitTest(Point point)
+			{
+				foreach (KeyValuePair<Tab, Rectangle> t in TabRectangles())
+					if (t.Value.Contains(point))
+						return t.Key.Content;
+				return null;
+			}
+
+			protected override void OnRefreshChanges()
+			{
+				Invalidate();
+			}
+
+			protected override void OnPaint(PaintEventArgs e)
+			{
+				Graphics g = e.Graphics;
+				g.FillRectangle(SystemBrushes.Control, ClientRectangle);
+				using (StringFormat centre = new StringFormat())
+				{
+					centre.Alignment = StringAlignment.Center;
+					centre.LineAlignment = StringAlignment.Center;
+					foreach (KeyValuePair<Tab, Rectangle> t in TabRectangles())
+					{
+						Rectangle r = t.Value;
+						g.DrawRectangle(SystemPens.ControlDarkDark, r.X, r.Y, r.Width - 1, r.Height - 1);
+						// Tabs on the left and right edges are written downwards.
+						GraphicsState state = g.Save();
+						g.SetClip(r);
+						if (r.Height > r.Width)
+						{
+							g.TranslateTransform(r.Right, r.Top);
+							g.RotateTransform(90);
+							r = new Rectangle(0, 0, r.Height, r.Width);
+						}
+						g.DrawString(t.Key.Content.DockHandler.TabText, Font, SystemBrushes.ControlText, r, centre);
+						g.Restore(state);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// A drop target shown while a panel is dragged: one square for a dock panel edge
+		/// (or its document area), or the cross of five squares over a pane when style is None.
+		/// </summary>
+		class Indicator : Control, DockPanel.IPaneIndicator, DockPanel.IPanelIndicator
+		{
+			const int Cell = 28;
+			DockStyle _style;
+			DockStyle _status;
+
+			public Indicator(DockStyle style)
+			{
+				_style = style;
+				Size = style == DockStyle.None ? new Size(3 * Cell, 3 * Cell) : new Size(Cell, Cell);
+				SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+			}
+
+			public DockStyle Status
+			{
+				get { return _status; }
+				set { _status = value; Invalidate(); }
+			}
+
+			public GraphicsPath DisplayingGraphicsPath
+			{
+				get
+				{
+					GraphicsPath path = new GraphicsPath();
+					foreach (DockStyle s in Cells())
+						path.AddRectangle(CellBounds(s));
+					return path;
+				}
+			}
+
+			IEnumerable<DockStyle> Cells()
+			{
+				if (_style != DockStyle.None)
+					return new DockStyle[] { _style };
+				return new DockStyle[] { DockStyle.Top, DockStyle.Left, DockStyle.Fill, DockStyle.Right, DockStyle.Bottom };
+			}
+
+			Rectangle CellBounds(DockStyle s)
+			{
+				if (_style != DockStyle.None)
+					return new Rectangle(0, 0, Cell, Cell);
+				int col = s == DockStyle.Left ? 0 : s == DockStyle.Right ? 2 : 1;
+				int row = s == DockStyle.Top ? 0 : s == DockStyle.Bottom ? 2 : 1;
+				return new Rectangle(col * Cell, row * Cell, Cell, Cell);
+			}
+
+			public DockStyle HitTest(Point pt)
+			{
+				if (!Visible)
+					return DockStyle.None;
+				pt = PointToClient(pt);
+				foreach (DockStyle s in Cells())
+					if (CellBounds(s).Contains(pt))
+						return s;
+				return DockStyle.None;
+			}
+
+			protected override void OnPaint(PaintEventArgs e)
+			{
+				foreach (DockStyle s in Cells())
+				{
+					Rectangle r = CellBounds(s);
+					e.Graphics.FillRectangle(SystemBrushes.Control, r);
+					e.Graphics.DrawRectangle(SystemPens.ControlDarkDark, r.X, r.Y, r.Width - 1, r.Height - 1);
+					// The part of the target the panel would take.
+					Rectangle part = Rectangle.Inflate(r, -5, -5);
+					if (s == DockStyle.Left || s == DockStyle.Right)
+						part.Width /= 2;
+					if (s == DockStyle.Right)
+						part.X += part.Width;
+					if (s == DockStyle.Top || s == DockStyle.Bottom)
+						part.Height /= 2;
+					if (s == DockStyle.Bottom)
+						part.Y += part.Height;
+					e.Graphics.FillRectangle(s == _status ? SystemBrushes.Highlight : SystemBrushes.ControlDark, part);
+				}
+			}
+		}
+
+		/// <summary>Shows, while a panel is dragged, where it would go.</summary>
+		class Outline : DockOutlineBase
+		{
+			DragForm _form = new DragForm();
+
+			public Outline()
+			{
+				_form.BackColor = SystemColors.Highlight;
+				_form.Opacity = 0.5;
+			}
+
+			protected override void OnShow()
+			{
+				Rectangle r;
+				if (DockTo == null)
+					r = FloatWindowBounds;
+				else
+				{
+					DockPanel panel = DockTo as DockPanel;
+					r = panel == null ? DockTo.ClientRectangle : FlagFullEdge ? panel.DockArea : panel.DocumentWindowBounds;
+					r = DockTo.RectangleToScreen(r);
+					// Half of the target on the side it docks to.
+					if (Dock == DockStyle.Left || Dock == DockStyle.Right)
+						r.Width /= 2;
+					if (Dock == DockStyle.Right)
+						r.X += r.Width;
+					if (Dock == DockStyle.Top || Dock == DockStyle.Bottom)
+						r.Height /= 2;
+					if (Dock == DockStyle.Bottom)
+						r.Y += r.Height;
+				}
+				_form.Bounds = r;
+				_form.Show(false);
+			}
+
+			protected override void OnClose()
+			{
+				_form.Close();
+			}
+		}
+	}
+}
