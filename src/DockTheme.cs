@@ -9,8 +9,9 @@ namespace ALRITRA
 	/// <summary>
 	/// Stands in for a DockPanelSuite theme package (none is served): the dock panel shows nothing
 	/// until its Theme is set, and a theme must set every factory of its Extender. This one gives
-	/// plain controls: tab strips and captions that draw their texts in system colours, the
-	/// library's own splitters, auto-hide window and dock indicator, and plain drop targets.
+	/// plain controls in system colours: tab strips and captions that draw their texts, the edge
+	/// strips of hidden panels, splitters, and the drop targets and outline of a drag (the library
+	/// turns dragging panels off under Mono, so these two show only on Windows).
 	/// </summary>
 	public class DockTheme : ThemeBase
 	{
@@ -277,7 +278,8 @@ namespace ALRITRA
 					{
 						Rectangle r = t.Value;
 						g.DrawRectangle(SystemPens.ControlDarkDark, r.X, r.Y, r.Width - 1, r.Height - 1);
-						// Tabs on the left and right edges are written downwards.
+						// Tabs on the left and right edges are written downwards; clipped to the tab
+						// first, as under Mono rotated text may not show otherwise.
 						GraphicsState state = g.Save();
 						g.SetClip(r);
 						if (r.Height > r.Width)
@@ -383,6 +385,7 @@ namespace ALRITRA
 
 			public Outline()
 			{
+				_form.StartPosition = FormStartPosition.Manual;
 				_form.BackColor = SystemColors.Highlight;
 				_form.Opacity = 0.5;
 			}

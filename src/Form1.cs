@@ -161,6 +161,7 @@ namespace ALRITRA
 			this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripContainer1 = new System.Windows.Forms.ToolStripContainer();
 			this.dockPanel = new WeifenLuo.WinFormsUI.Docking.DockPanel();
+			this.dockPanel.Theme = new DockTheme();
 			this.toolStrip2 = new System.Windows.Forms.ToolStrip();
 			this.toolStripZoomIn = new System.Windows.Forms.ToolStripButton();
 			this.toolStripZoomOut = new System.Windows.Forms.ToolStripButton();

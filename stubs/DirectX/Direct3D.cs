@@ -10,163 +10,43 @@ namespace Microsoft.DirectX.Direct3D
 {
 	#region enums
 
-	public enum DeviceType { Hardware = 1, Reference = 2, Software = 3 }
+	public enum DeviceType { Hardware = 1 }
 
 	[Flags]
-	public enum CreateFlags
-	{
-		FpuPreserve = 0x2,
-		MultiThreaded = 0x4,
-		PureDevice = 0x10,
-		SoftwareVertexProcessing = 0x20,
-		HardwareVertexProcessing = 0x40,
-		MixedVertexProcessing = 0x80
-	}
+	public enum CreateFlags { SoftwareVertexProcessing = 0x20 }
 
-	public enum SwapEffect { Discard = 1, Flip = 2, Copy = 3 }
-
-	public enum DepthFormat { Unknown = 0, D16 = 80, D24S8 = 75, D24X8 = 77, D32 = 71 }
+	public enum SwapEffect { Discard = 1 }
 
 	[Flags]
 	public enum VertexFormats
 	{
-		None = 0,
 		Position = 0x002,
-		Transformed = 0x004,
 		Normal = 0x010,
-		PointSize = 0x020,
 		Diffuse = 0x040,
-		Specular = 0x080,
-		Texture0 = 0x000,
-		Texture1 = 0x100,
-		Texture2 = 0x200
+		Texture1 = 0x100
 	}
 
-	public enum PrimitiveType { PointList = 1, LineList = 2, LineStrip = 3, TriangleList = 4, TriangleStrip = 5, TriangleFan = 6 }
+	public enum PrimitiveType { PointList = 1, LineList = 2, LineStrip = 3, TriangleStrip = 5, TriangleFan = 6 }
 
 	public enum Cull { None = 1, Clockwise = 2, CounterClockwise = 3 }
 
-	public enum TextureOperation
-	{
-		Disable = 1,
-		SelectArg1 = 2,
-		SelectArg2 = 3,
-		Modulate = 4,
-		Modulate2X = 5,
-		Modulate4X = 6,
-		Add = 7,
-		AddSigned = 8,
-		AddSigned2X = 9,
-		Subtract = 10,
-		AddSmooth = 11,
-		BlendDiffuseAlpha = 12,
-		BlendTextureAlpha = 13,
-		BlendFactorAlpha = 14,
-		BlendTextureAlphaPM = 15,
-		BlendCurrentAlpha = 16
-	}
+	public enum TextureOperation { Disable = 1, SelectArg1 = 2, Modulate = 4, Add = 7 }
 
-	public enum LightType { Point = 1, Spot = 2, Directional = 3 }
+	public enum LightType { Directional = 3 }
 
 	[Flags]
-	public enum MeshFlags
-	{
-		Use32Bit = 0x001,
-		DoNotClip = 0x002,
-		Points = 0x004,
-		RtPatches = 0x008,
-		NPatches = 0x4000,
-		VbSystemMem = 0x010,
-		VbManaged = 0x020,
-		VbWriteOnly = 0x040,
-		VbDynamic = 0x080,
-		IbSystemMem = 0x100,
-		IbManaged = 0x200,
-		IbWriteOnly = 0x400,
-		IbDynamic = 0x800,
-		SystemMemory = 0x110,
-		Managed = 0x220,
-		WriteOnly = 0x440,
-		Dynamic = 0x880
-	}
+	public enum MeshFlags { Managed = 0x220 }
 
 	[Flags]
-	public enum LockFlags
-	{
-		None = 0,
-		ReadOnly = 0x10,
-		Discard = 0x2000,
-		NoOverwrite = 0x1000,
-		NoSystemLock = 0x800
-	}
+	public enum LockFlags { None = 0 }
 
 	[Flags]
-	public enum SpriteFlags
-	{
-		None = 0,
-		DoNotSaveState = 0x1,
-		DoNotModifyRenderState = 0x2,
-		ObjectSpace = 0x4,
-		Billboard = 0x8,
-		AlphaBlend = 0x10,
-		SortTexture = 0x20,
-		SortDepthFrontToBack = 0x40,
-		SortDepthBackToFront = 0x80
-	}
+	public enum SpriteFlags { AlphaBlend = 0x10 }
 
 	[Flags]
-	public enum DrawTextFormat
-	{
-		None = 0x0,
-		Top = 0x0,
-		Left = 0x0,
-		Center = 0x1,
-		Right = 0x2,
-		VerticalCenter = 0x4,
-		Bottom = 0x8,
-		WordBreak = 0x10,
-		SingleLine = 0x20,
-		ExpandTabs = 0x40,
-		NoClip = 0x100,
-		CalculateRect = 0x400,
-		RtlReading = 0x20000
-	}
+	public enum DrawTextFormat { None = 0 }
 
-	public enum FontWeight
-	{
-		DoNotCare = 0,
-		Thin = 100,
-		ExtraLight = 200,
-		Light = 300,
-		Normal = 400,
-		Medium = 500,
-		SemiBold = 600,
-		Bold = 700,
-		ExtraBold = 800,
-		Heavy = 900
-	}
-
-	public enum Filter { None = 1, Point = 2, Linear = 3, Triangle = 4, Box = 5 }
-
-	[Flags]
-	public enum Usage { None = 0, RenderTarget = 0x1, DepthStencil = 0x2, WriteOnly = 0x8, Dynamic = 0x200, AutoGenerateMipMap = 0x400 }
-
-	public enum Pool { Default = 0, Managed = 1, SystemMemory = 2, Scratch = 3 }
-
-	public enum Format
-	{
-		Unknown = 0,
-		R8G8B8 = 20,
-		A8R8G8B8 = 21,
-		X8R8G8B8 = 22,
-		R5G6B5 = 23,
-		X1R5G5B5 = 24,
-		A1R5G5B5 = 25,
-		A4R4G4B4 = 26,
-		Dxt1 = 0x31545844,
-		Dxt3 = 0x33545844,
-		Dxt5 = 0x35545844
-	}
+	public enum FontWeight { Normal = 400, Bold = 700 }
 
 	#endregion
 
@@ -176,18 +56,6 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		public bool Windowed;
 		public SwapEffect SwapEffect;
-		public bool EnableAutoDepthStencil;
-		public DepthFormat AutoDepthStencilFormat;
-	}
-
-	public struct Viewport
-	{
-		public int X;
-		public int Y;
-		public int Width;
-		public int Height;
-		public float MinZ;
-		public float MaxZ;
 	}
 
 	public struct VertexProcessingCaps
@@ -205,10 +73,10 @@ namespace Microsoft.DirectX.Direct3D
 	public class RenderStates
 	{
 		public Cull CullMode { get; set; } = Cull.CounterClockwise;
-		public bool Lighting { get; set; } = true;
-		public bool ZBufferEnable { get; set; } = true;
-		public Color Ambient { get; set; } = Color.FromArgb(0, 0, 0, 0);
-		public float PointSize { get; set; } = 1f;
+		public bool Lighting { get; set; }
+		public bool ZBufferEnable { get; set; }
+		public Color Ambient { get; set; }
+		public float PointSize { get; set; }
 	}
 
 	public class TextureState
@@ -216,6 +84,7 @@ namespace Microsoft.DirectX.Direct3D
 		public TextureOperation ColorOperation { get; set; }
 	}
 
+	/// <summary>Eight texture stages; stage 0 modulates, the others are off, until set.</summary>
 	public class TextureStates
 	{
 		TextureState[] stages = new TextureState[8];
@@ -223,11 +92,7 @@ namespace Microsoft.DirectX.Direct3D
 		internal TextureStates()
 		{
 			for (int i = 0; i < stages.Length; i++)
-				stages[i] = new TextureState();
-			// Stage 0 modulates by default, the others are off.
-			stages[0].ColorOperation = TextureOperation.Modulate;
-			for (int i = 1; i < stages.Length; i++)
-				stages[i].ColorOperation = TextureOperation.Disable;
+				stages[i] = new TextureState { ColorOperation = i == 0 ? TextureOperation.Modulate : TextureOperation.Disable };
 		}
 
 		public TextureState this[int index] { get { return stages[index]; } }
@@ -236,17 +101,13 @@ namespace Microsoft.DirectX.Direct3D
 	public class Transforms
 	{
 		public Matrix World { get; set; } = Matrix.Identity;
-		public Matrix View { get; set; } = Matrix.Identity;
-		public Matrix Projection { get; set; } = Matrix.Identity;
 	}
 
 	public class Light
 	{
-		public LightType Type { get; set; } = LightType.Directional;
+		public LightType Type { get; set; }
 		public Color Diffuse { get; set; }
-		public Color Ambient { get; set; }
 		public Vector3 Direction { get; set; }
-		public Vector3 Position { get; set; }
 		public bool Enabled { get; set; }
 
 		/// <summary>Hands the light to the renderer, which draws nothing: no effect.</summary>
@@ -272,8 +133,6 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		public Device(int adapter, DeviceType deviceType, Control renderWindow, CreateFlags behaviorFlags, params PresentParameters[] presentationParameters)
 		{
-			Size size = renderWindow.ClientSize;
-			Viewport = new Viewport { Width = size.Width, Height = size.Height, MaxZ = 1f };
 		}
 
 		public RenderStates RenderState { get; } = new RenderStates();
@@ -283,18 +142,12 @@ namespace Microsoft.DirectX.Direct3D
 		public Caps DeviceCaps { get { return new Caps(); } }
 		public VertexFormats VertexFormat { get; set; }
 		public Material Material { get; set; }
-		public Viewport Viewport { get; set; }
 
-		public void SetTexture(int stage, BaseTexture texture)
+		public void SetTexture(int stage, Texture texture)
 		{
 		}
 
 		public void DrawUserPrimitives(PrimitiveType primitiveType, int primitiveCount, object vertexStreamZeroData)
-		{
-		}
-
-		public void DrawIndexedUserPrimitives(PrimitiveType primitiveType, int minVertexIndex, int numVertexIndices, int primitiveCount,
-			object indexData, bool sixteenBitIndices, object vertexStreamZeroData)
 		{
 		}
 
@@ -325,16 +178,6 @@ namespace Microsoft.DirectX.Direct3D
 				Z = zvalue;
 				Color = c;
 			}
-
-			public PositionColored(Vector3 value, int c) : this(value.X, value.Y, value.Z, c)
-			{
-			}
-
-			public Vector3 Position
-			{
-				get { return new Vector3(X, Y, Z); }
-				set { X = value.X; Y = value.Y; Z = value.Z; }
-			}
 		}
 
 		public struct PositionTextured
@@ -344,47 +187,6 @@ namespace Microsoft.DirectX.Direct3D
 			public float Z;
 			public float Tu;
 			public float Tv;
-
-			public const VertexFormats Format = VertexFormats.Position | VertexFormats.Texture1;
-
-			public PositionTextured(float xvalue, float yvalue, float zvalue, float u, float v)
-			{
-				X = xvalue;
-				Y = yvalue;
-				Z = zvalue;
-				Tu = u;
-				Tv = v;
-			}
-
-			public PositionTextured(Vector3 value, float u, float v) : this(value.X, value.Y, value.Z, u, v)
-			{
-			}
-
-			public Vector3 Position
-			{
-				get { return new Vector3(X, Y, Z); }
-				set { X = value.X; Y = value.Y; Z = value.Z; }
-			}
-		}
-
-		public struct TransformedColored
-		{
-			public float X;
-			public float Y;
-			public float Z;
-			public float Rhw;
-			public int Color;
-
-			public const VertexFormats Format = VertexFormats.Transformed | VertexFormats.Diffuse;
-
-			public TransformedColored(float xvalue, float yvalue, float zvalue, float rhwvalue, int c)
-			{
-				X = xvalue;
-				Y = yvalue;
-				Z = zvalue;
-				Rhw = rhwvalue;
-				Color = c;
-			}
 		}
 	}
 
@@ -392,14 +194,10 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		public Color Ambient { get; set; }
 		public Color Diffuse { get; set; }
-		public Color Specular { get; set; }
-		public Color Emissive { get; set; }
-		public float SpecularSharpness { get; set; }
 	}
 
 	public struct ExtendedMaterial
 	{
-		public Material Material3D { get; set; }
 		public string TextureFilename { get; set; }
 	}
 
@@ -407,29 +205,21 @@ namespace Microsoft.DirectX.Direct3D
 
 	#region textures
 
-	public class BaseTexture : IDisposable
+	public class Texture
 	{
-		public void Dispose()
-		{
-		}
-	}
+		int width;
+		int height;
 
-	public class Texture : BaseTexture
-	{
-		internal int width;
-		internal int height;
-		internal Format format;
-
-		public Texture(Device device, int width, int height, int numLevels, Usage usage, Format format, Pool pool)
+		internal Texture(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
+		/// <summary>Level 0 has the image's size, each further level half of it.</summary>
 		public Surface GetSurfaceLevel(int level)
 		{
-			return new Surface(new SurfaceDescription { Width = Math.Max(1, width >> level), Height = Math.Max(1, height >> level), Format = format });
+			return new Surface(new SurfaceDescription { Width = Math.Max(1, width >> level), Height = Math.Max(1, height >> level) });
 		}
 	}
 
@@ -437,7 +227,6 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		public int Width;
 		public int Height;
-		public Format Format;
 	}
 
 	public class Surface : IDisposable
@@ -461,7 +250,7 @@ namespace Microsoft.DirectX.Direct3D
 		public static Texture FromFile(Device device, string srcFile)
 		{
 			using (Bitmap bitmap = new Bitmap(srcFile))
-				return new Texture(device, bitmap.Width, bitmap.Height, 1, Usage.None, Format.A8R8G8B8, Pool.Managed);
+				return new Texture(bitmap.Width, bitmap.Height);
 		}
 	}
 
@@ -469,7 +258,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	#region sprites, lines, fonts
 
-	public class Sprite : IDisposable
+	public class Sprite
 	{
 		public Sprite(Device device)
 		{
@@ -483,15 +272,7 @@ namespace Microsoft.DirectX.Direct3D
 		{
 		}
 
-		public void Draw(Texture srcTexture, Rectangle srcRectangle, Vector3 center, Vector3 position, int color)
-		{
-		}
-
 		public void End()
-		{
-		}
-
-		public void Dispose()
 		{
 		}
 	}
@@ -502,7 +283,7 @@ namespace Microsoft.DirectX.Direct3D
 		{
 		}
 
-		public float Width { get; set; } = 1f;
+		public float Width { get; set; }
 
 		public void Draw(Vector2[] vertexList, Color color)
 		{
@@ -520,46 +301,34 @@ namespace Microsoft.DirectX.Direct3D
 	public struct FontDescription
 	{
 		public int Height;
-		public int Width;
 		public FontWeight Weight;
 		public bool IsItalic;
 		public string FaceName;
 	}
 
 	/// <summary>Draws nothing; measures text with System.Drawing at the font's height in pixels.</summary>
-	public class Font : IDisposable
+	public class Font
 	{
 		static readonly Graphics measureGraphics = Graphics.FromImage(new Bitmap(1, 1));
-		FontDescription description;
 		System.Drawing.Font drawingFont;
 
 		public Font(Device device, FontDescription description)
 		{
-			this.description = description;
+			FontStyle style = FontStyle.Regular;
+			if (description.Weight == FontWeight.Bold)
+				style |= FontStyle.Bold;
+			if (description.IsItalic)
+				style |= FontStyle.Italic;
+			drawingFont = new System.Drawing.Font(description.FaceName, Math.Max(1, Math.Abs(description.Height)), style, GraphicsUnit.Pixel);
 		}
 
 		public Font(Device device, System.Drawing.Font font)
 		{
-			description.FaceName = font.Name;
-			description.Height = (int)Math.Round(font.GetHeight());
-			description.Weight = font.Bold ? FontWeight.Bold : FontWeight.Normal;
-			description.IsItalic = font.Italic;
+			drawingFont = font;
 		}
-
-		public FontDescription Description { get { return description; } }
 
 		public Rectangle MeasureString(Sprite sprite, string text, DrawTextFormat format, Color color)
 		{
-			if (drawingFont == null)
-			{
-				FontStyle style = FontStyle.Regular;
-				if (description.Weight >= FontWeight.SemiBold)
-					style |= FontStyle.Bold;
-				if (description.IsItalic)
-					style |= FontStyle.Italic;
-				float height = Math.Max(1, Math.Abs(description.Height));
-				drawingFont = new System.Drawing.Font(description.FaceName ?? "Arial", height, style, GraphicsUnit.Pixel);
-			}
 			lock (measureGraphics)
 			{
 				SizeF size = measureGraphics.MeasureString(text, drawingFont);
@@ -581,13 +350,6 @@ namespace Microsoft.DirectX.Direct3D
 		public int DrawText(Sprite sprite, string text, int x, int y, int color)
 		{
 			return DrawText(sprite, text, x, y, Color.FromArgb(color));
-		}
-
-		public void Dispose()
-		{
-			if (drawingFont != null)
-				drawingFont.Dispose();
-			drawingFont = null;
 		}
 	}
 

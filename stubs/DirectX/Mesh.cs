@@ -1,32 +1,27 @@
 // Stands in for Managed DirectX 1.1 (assembly Microsoft.DirectX.Direct3D): meshes and their
-// buffers. The renderer is not rebuilt here and draws nothing. Mesh.FromFile reads the first Mesh
-// of a text .x file (vertices, faces, materials and texture names) so that the counts are real.
+// buffers. The renderer is not rebuilt here and draws nothing, so the buffers keep no vertices.
+// Mesh.FromFile reads the first Mesh of a text .x file for its counts, its vertex format and the
+// texture names of its materials.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
 namespace Microsoft.DirectX.Direct3D
 {
+	/// <summary>Vertices only serve the renderer, which draws nothing: SetData keeps nothing.</summary>
 	public class VertexBuffer
 	{
-		internal object data;
-
 		public void SetData(object data, int lockAtOffset, LockFlags flags)
 		{
-			this.data = data;
 		}
 	}
 
+	/// <summary>Indices only serve the renderer, which draws nothing: SetData keeps nothing.</summary>
 	public class IndexBuffer
 	{
-		internal object data;
-
 		public void SetData(object data, int lockAtOffset, LockFlags flags)
 		{
-			this.data = data;
 		}
 	}
 
@@ -42,25 +37,25 @@ namespace Microsoft.DirectX.Direct3D
 
 	public class Mesh : IDisposable
 	{
+		int numFaces;
+		int numVertices;
 		int[] attributes;
 
 		public Mesh(int numFaces, int numVertices, MeshFlags options, VertexFormats vertexFormat, Device device)
 		{
-			NumberFaces = numFaces;
-			NumberVertices = numVertices;
+			this.numFaces = numFaces;
+			this.numVertices = numVertices;
 			Options = new MeshOptions(options);
 			VertexFormat = vertexFormat;
 			attributes = new int[numFaces];
 		}
 
-		public int NumberFaces { get; }
-		public int NumberVertices { get; }
 		public MeshOptions Options { get; }
 		public VertexFormats VertexFormat { get; }
 		public VertexBuffer VertexBuffer { get; } = new VertexBuffer();
 		public IndexBuffer IndexBuffer { get; } = new IndexBuffer();
 
-		/// <summary>A copy of the face subset numbers, written back by UnlockAttributeBuffer.</summary>
+		/// <summary>A copy of the faces' subset numbers, written back by UnlockAttributeBuffer.</summary>
 		public int[] LockAttributeBufferArray(LockFlags flags)
 		{
 			return (int[])attributes.Clone();
@@ -73,10 +68,8 @@ namespace Microsoft.DirectX.Direct3D
 
 		public Mesh Clone(MeshFlags options, VertexFormats vertexFormat, Device device)
 		{
-			Mesh mesh = new Mesh(NumberFaces, NumberVertices, options, vertexFormat, device);
+			Mesh mesh = new Mesh(numFaces, numVertices, options, vertexFormat, device);
 			mesh.attributes = (int[])attributes.Clone();
-			mesh.VertexBuffer.data = VertexBuffer.data;
-			mesh.IndexBuffer.data = IndexBuffer.data;
 			return mesh;
 		}
 
@@ -93,12 +86,14 @@ namespace Microsoft.DirectX.Direct3D
 		{
 		}
 
-		/// <summary>Loads the first Mesh of a text .x file: its vertices, its faces (polygons
-		/// become triangle fans) and its material list. A missing file throws.</summary>
+		/// <summary>Loads the first Mesh of a text .x file: its vertex and face counts (a polygon of
+		/// n corners makes n - 2 triangles), its vertex format (normals and texture coordinates when
+		/// the file has them) and the texture names of its material list, with no materials when
+		/// it has none. A missing file throws.</summary>
 		public static Mesh FromFile(string filename, MeshFlags options, Device device, out ExtendedMaterial[] materials)
 		{
 			string text = File.ReadAllText(filename, Encoding.ASCII);
-			if (text.Length < 16 || !text.StartsWith("xof ") || text.Substring(8, 4) != "txt ")
+			if (!text.StartsWith("xof ") || text.Length < 16 || text.Substring(8, 4) != "txt ")
 				throw new InvalidDataException("Not a text .x file: " + filename);
 			XNode root = XNode.Parse(text.Substring(16));
 			XNode meshNode = root.Find("Mesh");
@@ -106,26 +101,15 @@ namespace Microsoft.DirectX.Direct3D
 				throw new InvalidDataException("No Mesh in " + filename);
 
 			List<string> v = meshNode.Values;
-			int k = 0;
-			int numVertices = int.Parse(v[k++]);
-			Vector3[] positions = new Vector3[numVertices];
-			for (int i = 0; i < numVertices; i++)
-				positions[i] = new Vector3(Float(v[k++]), Float(v[k++]), Float(v[k++]));
+			int numVertices = int.Parse(v[0]);
+			int k = 1 + 3 * numVertices;
 			int numPolygons = int.Parse(v[k++]);
-			List<short> indices = new List<short>();
-			List<int> polygonOfFace = new List<int>();
+			int numFaces = 0;
 			for (int p = 0; p < numPolygons; p++)
 			{
-				int count = int.Parse(v[k++]);
-				short first = short.Parse(v[k]);
-				for (int j = 2; j < count; j++)
-				{
-					indices.Add(first);
-					indices.Add(short.Parse(v[k + j - 1]));
-					indices.Add(short.Parse(v[k + j]));
-					polygonOfFace.Add(p);
-				}
-				k += count;
+				int corners = int.Parse(v[k]);
+				numFaces += corners - 2;
+				k += 1 + corners;
 			}
 
 			VertexFormats format = VertexFormats.Position;
@@ -134,64 +118,25 @@ namespace Microsoft.DirectX.Direct3D
 			if (meshNode.Child("MeshTextureCoords") != null)
 				format |= VertexFormats.Texture1;
 
-			Mesh mesh = new Mesh(polygonOfFace.Count, numVertices, options, format, device);
-			mesh.VertexBuffer.data = positions;
-			mesh.IndexBuffer.data = indices.ToArray();
-
-			materials = new ExtendedMaterial[0];
+			List<ExtendedMaterial> found = new List<ExtendedMaterial>();
 			XNode list = meshNode.Child("MeshMaterialList");
 			if (list != null)
 			{
-				int numMaterials = int.Parse(list.Values[0]);
-				int numIndexes = int.Parse(list.Values[1]);
-				for (int f = 0; f < polygonOfFace.Count; f++)
-				{
-					// A shorter list repeats its last entry for the remaining faces.
-					int p = Math.Min(polygonOfFace[f], numIndexes - 1);
-					mesh.attributes[f] = int.Parse(list.Values[2 + p]);
-				}
-				materials = new ExtendedMaterial[numMaterials];
-				int m = 0;
 				foreach (XNode child in list.Children)
 				{
+					// A material is written in place or referenced by name: "{ name }".
 					XNode material = child.Type == "{" ? root.FindNamed(child.Name) : child;
-					if (m < numMaterials && material != null && material.Type == "Material")
-						materials[m++] = ReadMaterial(material);
+					if (material == null || material.Type != "Material")
+						continue;
+					ExtendedMaterial extended = new ExtendedMaterial();
+					XNode texture = material.Child("TextureFilename");
+					if (texture != null && texture.Values.Count > 0)
+						extended.TextureFilename = texture.Values[0];
+					found.Add(extended);
 				}
 			}
-			return mesh;
-		}
-
-		static ExtendedMaterial ReadMaterial(XNode node)
-		{
-			List<string> v = node.Values;
-			Material material = new Material();
-			material.Diffuse = ColorOf(v[3], v[0], v[1], v[2]);
-			material.Ambient = material.Diffuse;
-			material.SpecularSharpness = Float(v[4]);
-			material.Specular = ColorOf("1", v[5], v[6], v[7]);
-			material.Emissive = ColorOf("1", v[8], v[9], v[10]);
-			ExtendedMaterial extended = new ExtendedMaterial();
-			extended.Material3D = material;
-			XNode texture = node.Child("TextureFilename");
-			if (texture != null && texture.Values.Count > 0)
-				extended.TextureFilename = texture.Values[0];
-			return extended;
-		}
-
-		static float Float(string s)
-		{
-			return float.Parse(s, CultureInfo.InvariantCulture);
-		}
-
-		static Color ColorOf(string a, string r, string g, string b)
-		{
-			return Color.FromArgb(Byte(a), Byte(r), Byte(g), Byte(b));
-		}
-
-		static int Byte(string s)
-		{
-			return (int)Math.Round(Math.Max(0f, Math.Min(1f, Float(s))) * 255);
+			materials = found.ToArray();
+			return new Mesh(numFaces, numVertices, options, format, device);
 		}
 
 		/// <summary>A data object of a text .x file: its type, name, values (numbers and strings in

@@ -29,8 +29,8 @@ namespace WorldWind.Net
 		}
 
 		/// <summary>
-		/// Downloads Url into the file, synchronously. A failure does not throw: it is kept in
-		/// Exception and no file is written. CompleteCallback is called either way.
+		/// Downloads Url into the file, synchronously. A failure is kept in Exception, no file is
+		/// written, CompleteCallback is called, and then the failure is thrown.
 		/// </summary>
 		public void DownloadFile(string destinationFile)
 		{
@@ -49,6 +49,8 @@ namespace WorldWind.Net
 			}
 			if (CompleteCallback != null)
 				CompleteCallback(this);
+			if (Exception != null)
+				throw Exception;
 		}
 	}
 }
