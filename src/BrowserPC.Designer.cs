@@ -185,6 +185,7 @@ namespace ALRITRA
             this.Text = "Flights";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.BrowserPC_FormClosing);
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.BrowserPC_HelpRequested);
+            this.treeView1.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.BrowserPC_HelpRequested);
             this.Load += new System.EventHandler(this.BrowserPC_Load);
             this.splitContainer2.Panel1.ResumeLayout(false);
             this.splitContainer2.Panel1.PerformLayout();

@@ -19,6 +19,10 @@ namespace ALRITRA
             _mf = mainForm;
             _window3D = w3D;
             InitializeComponent();
+            // Made here, not on Load: File > Open and Tools > Refresh All Drives use it before the
+            // panel is first shown, and Mono loads an auto-hidden panel only when it slides out.
+            TH = new TreeHandler(treeView1, _mf, this);
+            TH.Init();
         }
         public void SaveSettings()
         {
@@ -49,11 +53,6 @@ namespace ALRITRA
 
         private void BrowserPC_Load(object sender, EventArgs e)
         {
-             // TH must exist before the click handlers below run, since each calls
-             // TH.SetActivePane.
-             TH = new TreeHandler(treeView1, _mf, this);
-             TH.Init();
-
             // The saved setting is cast straight to NType; any value other than site, pilot or
             // date falls back to the file-location pane.
             NType type = (NType)Properties.Settings.Default.ActivePane;

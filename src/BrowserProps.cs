@@ -283,7 +283,8 @@ namespace ALRITRA
 			this.Name = "BrowserProps";
 			this.Text = "Settings";
 			this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.BrowserProps_HelpRequested);
-			this.Load += new System.EventHandler(this.BrowserProps_Load);
+			this.treeSettings.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.BrowserProps_HelpRequested);
+			_window3D.Load += new System.EventHandler(this.BrowserProps_Load);
 			this.contextMenuAddAirspaceFile.ResumeLayout(false);
 			this.contextMenuAddUserWptFile.ResumeLayout(false);
 			this.splitContainer1.Panel1.ResumeLayout(false);
@@ -662,6 +663,7 @@ namespace ALRITRA
 					// The file is read before it is recorded. If reading throws, the catch skips
 					// both the config entry and the tree node.
 					AvDb.ReadOpenAirFile(openFileDialog.FileName);
+					SuaDir.AddingFinished();
 					Form1.wpConfig.UserSua.Add(openFileDialog.FileName);
 
 					TreeNode treeNode = nodes[0].Nodes.Add(openFileDialog.FileName);
@@ -734,6 +736,7 @@ namespace ALRITRA
 					CUserWaypointFile wp=new CUserWaypointFile(
                         openFileDialog.FileName);
 					wp.ReadWaypointsFromDisk();
+					AvDb.userWaypointFiles.Add(wp);
 					wp.ToNodeAndQuadSet(nodes[0], contextMenuDeleteFile,
 						AvDb.quadSetUserWaypoints);
 				}

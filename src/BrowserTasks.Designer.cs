@@ -173,7 +173,6 @@ namespace ALRITRA
             this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockRightAutoHide;
             this.TabText = "Tasks";
             this.Text = "Tasks";
-            this.Load += new System.EventHandler(this.BrowserTasks_Load);
             this.splitContainer1.Panel1.ResumeLayout(false);
             this.splitContainer1.Panel1.PerformLayout();
             this.splitContainer1.Panel2.ResumeLayout(false);

@@ -20,13 +20,14 @@ namespace ALRITRA
         {
             _mf = mainForm;
             InitializeComponent();
+            // The tasks are built once the 3D window has loaded, whether or not this panel is ever
+            // shown: saved tasks with legs compute their lines from AvDb's world.
+            _mf.window3D.Load += new EventHandler(Window3D_Load);
         }
 
-        private void BrowserTasks_Load(object sender, EventArgs e)
+        private void Window3D_Load(object sender, EventArgs e)
         {
-            // Built here and not in the constructor: saved tasks with legs compute their lines from
-            // AvDb's world, which exists only after the 3D window has loaded. On a first run, or
-            // with an unreadable file, the 25 empty tasks are used.
+            // On a first run, or with an unreadable file, the 25 empty tasks are used.
             XmlSerializer serializer = new XmlSerializer(typeof(CTasks));
             try
             {
@@ -45,13 +46,9 @@ namespace ALRITRA
 
         /// <summary>
         /// Writes the user's tasks; the optimiser's tasks past the first TASKS_NR are left out.
-        /// Nothing is written while the panel has not been built.
         /// </summary>
         public void SaveTasks()
         {
-            if (tasks == null)
-                return;
-
             CTask[] all = tasks.task;
             Array.Resize(ref tasks.task, CTasks.TASKS_NR);
             tasks.SerializeTasks(tasksFile);
@@ -70,9 +67,6 @@ namespace ALRITRA
 
         public void OnVerticalExagerationChange()
         {
-            if (tasks == null)
-                return;
-
             foreach (CTask t in tasks.task)
                 t.OnLoad();
             tasks.UpdateStatistics();
@@ -83,9 +77,6 @@ namespace ALRITRA
         /// </summary>
         public void ResetOptimizedTasks()
         {
-            if (tasks == null)
-                return;
-
             for (int i = CTasks.TASKS_NR; i < tasks.task.Length; i++)
                 tasks.task[i].node.Remove();
             Array.Resize(ref tasks.task, CTasks.TASKS_NR);
@@ -93,18 +84,12 @@ namespace ALRITRA
 
         /// <summary>
         /// Appends an optimiser's task to the task list and computes its statistics, which the
-        /// caller reads right after. Before the panel is built only the statistics are computed.
+        /// caller reads right after.
         /// </summary>
         public void InsertOptimizedTask(CTask.OPTIMIZEDFOR optimizedFor, CTask t)
         {
             t.optimization = optimizedFor;
             t.Visible = true;
-            if (tasks == null)
-            {
-                t.UpdateStatistics();
-                return;
-            }
-
             Array.Resize(ref tasks.task, tasks.task.Length + 1);
             tasks.task[tasks.task.Length - 1] = t;
             t.AddTreeNode(treeTasks);   // also updates the statistics

@@ -189,7 +189,7 @@ namespace ALRITRA
 			int MIN = ((int)(p[3] - '0')) * 10 + (int)(p[4] - '0');
 			int SEC = ((int)(p[5] - '0')) * 10 + (int)(p[6] - '0');
 
-			Latitude = 360000 * DEG + 6000 * MIN + (SEC * 6);
+			Latitude = 360000 * DEG + 6000 * MIN + (SEC * 100);
 			if (!N) Latitude = -Latitude;
 		}
 
@@ -201,7 +201,7 @@ namespace ALRITRA
 			int DEG = ((int)(p[1] - '0')) * 100 + ((int)(p[2] - '0')) * 10 + (int)(p[3] - '0');
 			int MIN = ((int)(p[4] - '0')) * 10 + (int)(p[5] - '0');
 			int SEC = ((int)(p[6] - '0')) * 10 + (int)(p[7] - '0');
-			Longitude = 360000 * DEG + 6000 * MIN + (SEC * 6);
+			Longitude = 360000 * DEG + 6000 * MIN + (SEC * 100);
 			if (West) Longitude = -Longitude;
 			DoubleFromInt();
 		}

@@ -253,6 +253,7 @@ namespace ALRITRA
         }
 
         [Category("Rule1: Start Gate")]
+        [XmlIgnore]
         public float StartWidthMiles
         {
             get
@@ -312,6 +313,7 @@ namespace ALRITRA
         }
         
         [Category("Rule2: Finish Gate")]
+        [XmlIgnore]
         public float FinishWidthMiles
         {
             get
@@ -388,6 +390,7 @@ typeof(UITypeEditor))]
         }
         
         [Category("Rule3: Waypoint Sector")]
+        [XmlIgnore]
         public float WaypointWidthMiles
         {
             get
@@ -761,6 +764,10 @@ typeof(UITypeEditor))]
 
         public void RefreshChildren()
         {
+            // Removing the selected point lets Mono's tree select the next node, which may be
+            // another task; the selection moves to this task first, where Windows' tree ends up.
+            if (node.Nodes.Contains(node.TreeView.SelectedNode))
+                node.TreeView.SelectedNode = node;
             node.Nodes.Clear();
             for (int i = 0; i < waypoints.Count; i++)
             {

@@ -231,9 +231,12 @@ namespace ALRITRA
                 return;
 
             CTask selTask = task[ixSlectedTask];
-            selTask.MoveWaypointUp(ixSlectedWaypoint);  
+            // Rebuilding the nodes selects the task node first, which clears ixSlectedWaypoint, so
+            // the index is kept here.
+            int ixpt = ixSlectedWaypoint;
+            selTask.MoveWaypointUp(ixpt);  
 
-            treeTasks.SelectedNode = selTask.waypoints[ixSlectedWaypoint - 1].node;
+            treeTasks.SelectedNode = selTask.waypoints[ixpt - 1].node;
         }
 
 
@@ -241,11 +244,12 @@ namespace ALRITRA
         {
             // This indexes before the bounds check, so a -1 task index throws here.
             CTask selTask = task[ixSlectedTask];
-            if (ixSlectedTask < 0 || ixSlectedWaypoint > selTask.waypoints.Count - 1)
+            if (ixSlectedTask < 0 || ixSlectedWaypoint >= selTask.waypoints.Count - 1)
                 return;
 
-            selTask.MoveWaypointDown(ixSlectedWaypoint);
-            treeTasks.SelectedNode = selTask.waypoints[ixSlectedWaypoint + 1].node;
+            int ixpt = ixSlectedWaypoint;
+            selTask.MoveWaypointDown(ixpt);
+            treeTasks.SelectedNode = selTask.waypoints[ixpt + 1].node;
         }
 
 

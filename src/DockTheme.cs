@@ -211,6 +211,14 @@ namespace ALRITRA
 			public AutoHideStrip(DockPanel panel) : base(panel)
 			{
 				SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+				// The strip covers the whole panel, cut to its edges by its Region; Mono does not
+				// cut the window, so above the docked windows it would hide them. The panel lays
+				// out after every change of its controls: the strip is then put behind them all.
+				panel.Layout += (s, e) =>
+				{
+					if (Parent == panel)
+						panel.Controls.SetChildIndex(this, panel.Controls.Count - 1);
+				};
 			}
 
 			static bool Vertical(DockState state)

@@ -385,6 +385,8 @@ namespace ALRITRA
 			this.toolStripContainer1.TopToolStripPanel.Controls.Add(this.toolStrip1);
 			this.toolStripContainer1.TopToolStripPanel.Controls.Add(this.toolStrip3);
 			this.toolStripContainer1.TopToolStripPanel.Controls.Add(this.toolStripFAI);
+			// Mono sizes the auto-sized panel as if the menu and the toolbars shared one row.
+			this.toolStripContainer1.TopToolStripPanel.MinimumSize = new System.Drawing.Size(0, 49);
 			// 
 			// dockPanel
 			// 
@@ -720,6 +722,7 @@ namespace ALRITRA
 			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
 			this.Resize += new System.EventHandler(this.Form1_Resize);
 			this.DragOver += new System.Windows.Forms.DragEventHandler(this.Form1_DragOver);
+			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.Form1_DragDrop);
 			this.Activated += new System.EventHandler(this.Form1_Activated);
 			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
 			this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.Form1_HelpRequested);
@@ -1035,7 +1038,9 @@ namespace ALRITRA
 
 		private void exitToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			Application.Exit();
+			// Closing the main form ends the program; unlike Application.Exit under Mono, it also
+			// raises FormClosed, which saves the settings.
+			Close();
 		}
 
 		#region Device connectivity
@@ -1279,6 +1284,18 @@ namespace ALRITRA
 		{
 			wpConfig.Misc.VerticalExaggeration = 3.0f; 
 			window3D.worldWindow.DrawArgs.WorldCamera.SetPosition(Double.NaN, Double.NaN, 0.0, double.NaN, 45.0, 0.0);
+		}
+
+		internal void Form1_DragDrop(object sender, DragEventArgs e)
+		{
+			foreach (string file in (string[])e.Data.GetData(DataFormats.FileDrop))
+			{
+				if (Path.GetExtension(file).ToLower() == ".igc")
+				{
+					logManager.OpenLogFile(file);
+					browserPC.AddFileFromUI(file);
+				}
+			}
 		}
 
 		private void Form1_DragOver(object sender, DragEventArgs e)

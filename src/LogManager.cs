@@ -206,7 +206,7 @@ namespace ALRITRA
             }
             catch (Exception E)
             {
-                Program.mf.Status(E.Message);
+                Program.mf.Status(String.Format("Reading of {0} failed. {1}", FileName, E.Message));
                 flightGridView.Rows.Remove(lOG.logRow);
                 return;
             }

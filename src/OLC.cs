@@ -169,9 +169,21 @@ namespace ALRITRA
             new CountryDescriptor("Australia - Club,2siters", "AU", "a03")
         };
 
+        /// <summary>
+        /// The setup files unpack OLC_Glider_Index.7z here: the glider index and the airfields.
+        /// </summary>
+        public static string DataPath = Path.Combine(Form1.ExePath, "Data\\OLC");
+
         public OLC()
         {
             InitializeComponent();
+            string glidersFile = Path.Combine(DataPath, "OLC_Glider_Index.xml");
+            if (File.Exists(glidersFile))
+            {
+                ReadGliders(glidersFile);
+                fSetupComplete = true;
+            }
+            ReadOLCAirports(Path.Combine(DataPath, "OLC_Airfields.xml"));
         }
 
         protected override void Dispose(bool disposing)
@@ -492,7 +504,7 @@ namespace ALRITRA
         /// Builds the claim-form URL for the classic or FAI route. Returns null when no flight log
         /// is loaded or no country is selected.
         /// </summary>
-        private string CreateOlcURL(CTask.OPTIMIZEDFOR optimization)
+        internal string CreateOlcURL(CTask.OPTIMIZEDFOR optimization)
         {
             if (this.log == null)
                 return null;

@@ -214,7 +214,15 @@ namespace ALRITRA
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     ixPrintRow = 0;
-                    printDocument.Print();
+                    // Without an installed printer Mono's print system throws; it is reported, not fatal.
+                    try
+                    {
+                        printDocument.Print();
+                    }
+                    catch (InvalidPrinterException e)
+                    {
+                        Program.mf.Status(e.Message);
+                    }
                 }
             }
         }

@@ -750,14 +750,14 @@ namespace ALRITRA
             }
 
             int mm;
-            mm = mms * 10;
+            mm = mms * 100;
 
             if (fDecimal == true)
             {
                 // The number of fraction digits sets the scale of mms to hundredths of a second.
                 // One digit counts tenths of a minute (×600), two count hundredths (×60) and three
                 // count thousandths (×6). With no decimal point, mms is taken as seconds and
-                // multiplied by 10. Four or more digits are rejected.
+                // multiplied by 100. Four or more digits are rejected.
                 switch (cb)
                 {
                     case 1:

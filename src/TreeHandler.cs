@@ -227,7 +227,7 @@ namespace ALRITRA
 					// Searching from index 3 skips the root backslash of "C:\", so the key is the
 					// first folder. "C:\Flights\a.igc" gives "C:\Flights", and a file directly in
 					// the root keeps its full path.
-					index = Fi.File.IndexOf('\\', 3);
+					index = Fi.File.IndexOf(Path.DirectorySeparatorChar, 3);
 					if (index == -1) {
 						drive = Fi.File;
 					} else {
@@ -558,8 +558,8 @@ namespace ALRITRA
 						return;
 					}
 					// Skips hidden, system, temporary, compressed, offline and encrypted entries,
-					// both files and folders.
-					if ((i.Attributes & (FileAttributes.Hidden | FileAttributes.System | FileAttributes.Temporary | FileAttributes.Compressed | FileAttributes.Offline | FileAttributes.Encrypted))==0) {
+					// both files and folders, and links, which can lead back up the tree.
+					if ((i.Attributes & (FileAttributes.Hidden | FileAttributes.System | FileAttributes.Temporary | FileAttributes.Compressed | FileAttributes.Offline | FileAttributes.Encrypted | FileAttributes.ReparsePoint))==0) {
 						if (i is FileInfo) {
 							string ext = i.Extension.ToLower();
 
@@ -575,8 +575,8 @@ namespace ALRITRA
 							if (_fExit) {
 								return;
 							}
-							// Upper-cased here so the name checks above and below match, since
-							// they compare in upper case only.
+							// Upper-cased for the name check below only; the search goes on with
+							// the real name, since file names are case-sensitive on Linux.
 							string dirName = i.FullName.ToUpper();
 							char n = dirName[0];
 							// On C: only, folders whose path contains WINDOWS or PROGRAM FILES are
@@ -585,10 +585,10 @@ namespace ALRITRA
 								if ((dirName.LastIndexOf("WINDOWS")!=-1)||(dirName.LastIndexOf("PROGRAM FILES")!=-1)) {
 									// dont bother
 								} else {
-									AddDirectory(dirName, xDoc, root);	
+									AddDirectory(i.FullName, xDoc, root);	
 								}
 							} else {
-								AddDirectory(dirName, xDoc, root);
+								AddDirectory(i.FullName, xDoc, root);
 							}
 						}
 					}

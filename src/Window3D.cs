@@ -910,6 +910,15 @@ namespace ALRITRA
 			worldWindow.Dispose();			
 		}
 
+		/// <summary>
+		/// Flight files dropped on the globe open as if dropped on the main window.
+		/// </summary>
+		private void worldWindow_DragDrop(object sender, DragEventArgs e)
+		{
+			if (e.Data.GetDataPresent(DataFormats.FileDrop))
+				_mf.Form1_DragDrop(sender, e);
+		}
+
 		private void worldWindow_DragOver(object sender, DragEventArgs e)
 		{
 			if(e.Data.GetDataPresent(DataFormats.FileDrop) ||
@@ -1076,6 +1085,7 @@ namespace ALRITRA
 			this.worldWindow.TabIndex = 0;
 			this.worldWindow.Text = "worldWindow";
 			this.worldWindow.DragOver += new System.Windows.Forms.DragEventHandler(this.worldWindow_DragOver);
+			this.worldWindow.DragDrop += new System.Windows.Forms.DragEventHandler(this.worldWindow_DragDrop);
 			this.worldWindow.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.worldWindow_HelpRequested);
 			this.worldWindow.MouseDown += new System.Windows.Forms.MouseEventHandler(this.worldWindow_MouseDown);
 			this.worldWindow.MouseMove += new System.Windows.Forms.MouseEventHandler(this.worldWindow_MouseMove);

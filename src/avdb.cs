@@ -24,7 +24,7 @@ namespace ALRITRA
         const string strInvalidFile = "Corrupted Aviation Database file";
 
         static private List<string> avdbFiles = null;
-        static private List<CUserWaypointFile> userWaypointFiles = null;
+        static internal List<CUserWaypointFile> userWaypointFiles = null;
 
         //Globals
         public static string suaconfigFileName;
@@ -407,6 +407,7 @@ namespace ALRITRA
                 System.Threading.Monitor.Enter(AvDb.quadSetUserWaypoints);
                 AvDb.quadSetUserWaypoints.Update(drawArgs, pointEntries, south, north, west, east);
                 System.Threading.Monitor.Exit(AvDb.quadSetUserWaypoints);
+                AvDb.UpdateUIForVisiblePointEntries(pointEntries);
 
                 // airspaces use a smaller area
                 double halfRange = viewRange * 0.5;
@@ -931,10 +932,10 @@ namespace ALRITRA
             #endregion
 
             #region Frequencies
-            // The hours, frequencies and remark lists are trimmed without a Count check. A country
-            // block missing these arrays leaves them null, and an empty one makes RemoveAt(0)
-            // throw.
-            CD.FrequencyHours.RemoveAt(0);
+            // The hours list keeps its placeholder, so a file's hours index h lands at h plus the
+            // count already held, and 0 still means none. The frequency and remark lists are
+            // trimmed without a Count check: a country block missing these arrays leaves them
+            // null, and an empty one makes RemoveAt(0) throw.
             FrequencyHours_List.AddRange(CD.FrequencyHours);
 
             for (int j = 0; j < CD.Frequencies.Count; j++)
@@ -1101,13 +1102,11 @@ namespace ALRITRA
                 }
             }
 
-            // The first user waypoint creates the internal file with this waypoint already in it,
-            // and then the code below adds a second waypoint at the same spot.
+            // The first user waypoint creates the internal file; the waypoint is added below.
             if (waypointFile == null)
             {
                 // if no user waypoint file create one
                 waypointFile = new CUserWaypointFile(AvDb.internalWaypointFileName);
-                waypointFile.CreateWaypoint(dLat, dLon, (short)elevationFt);
                 Form1.wpConfig.UserWaypointFiles.Add(AvDb.internalWaypointFileName);
                 AvDb.userWaypointFiles.Add(waypointFile);
                 TreeNode nodeParent = AvDb.BP.FindNode("UserWaypointFiles");
@@ -1197,7 +1196,7 @@ namespace ALRITRA
             {
                 CUserWaypointFile wFile = new CUserWaypointFile(sFileName);
                 wFile.ReadWaypointsFromDisk();
-                wFile.ToNodeAndQuadSet(null, null, quadSetUserWaypoints); // don't add to QS because Reset finishes it here before a delegate
+                wFile.ToNodeAndQuadSet(null, null, null); // don't add to QS because Reset finishes it here before a delegate
                 userWaypointFiles.Add(wFile);
             }
             AvDb.quadSetUserWaypoints.ReloadData();

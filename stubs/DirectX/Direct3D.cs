@@ -246,10 +246,11 @@ namespace Microsoft.DirectX.Direct3D
 	public sealed class TextureLoader
 	{
 		/// <summary>Reads the image file with System.Drawing, so the texture has the image's size;
-		/// a missing or unreadable file throws.</summary>
+		/// a missing or unreadable file throws. Paths are read as Windows reads them: the program
+		/// joins folders with '\', which System.Drawing does not take here.</summary>
 		public static Texture FromFile(Device device, string srcFile)
 		{
-			using (Bitmap bitmap = new Bitmap(srcFile))
+			using (Bitmap bitmap = new Bitmap(srcFile.Replace('\\', '/')))
 				return new Texture(bitmap.Width, bitmap.Height);
 		}
 	}
