@@ -334,8 +334,12 @@ namespace ALRITRA.Tests
 			panel.Dock = DockStyle.Fill;
 			Host.Controls.Add(panel);
 			Host.Show();
-			BP = new BrowserProps(null);
+			// The panel fills itself when the globe window has loaded (the world and AvDb are
+			// set up by Globe above, standing for that load).
+			Program.mf = new Form1();
+			BP = new BrowserProps(new Window3D(Program.mf, new ToolStripMenuItem()));
 			BP.Show(panel, DockState.DockLeft);
+			typeof(BrowserProps).GetMethod("BrowserProps_Load", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(BP, new object[] { null, EventArgs.Empty });
 			Tree = (TreeView)Field("treeSettings");
 			Grid = (PropertyGrid)Field("propertyGrid");
 			return this;
