@@ -168,16 +168,9 @@ namespace ALRITRA
             GPSFIX last = log[ixEnd];
 
             int turn = 0;
+            // Heading changes folded into -180..180, so 350 to 10 counts +20
             for (int ix = ixFrom + 1; ix <= ixEnd; ix++)
-            {
-                // Heading change folded into -180..180, so 350 to 10 counts +20
-                int delta = log[ix].Course - log[ix - 1].Course;
-                if (delta > 180)
-                    delta -= 360;
-                else if (delta < -180)
-                    delta += 360;
-                turn += delta;
-            }
+                turn += Tools.Wrap(log[ix - 1].Course, log[ix].Course);
 
             seg.duration = Tools.DurationTT(last.TimeStamp, first.TimeStamp);
             if (!fTurning)
