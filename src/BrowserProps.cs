@@ -236,6 +236,7 @@ namespace ALRITRA
                                 this.viewSourceToolStripMenuItem,
                                 this.toolStripDelete});
 			this.contextMenuDeleteFile.Name = "contextMenuDeleteFile";
+			this.contextMenuDeleteFile.Opening += new System.ComponentModel.CancelEventHandler(this.sendToPocketPCToolStripMenuItem1_DropDownOpening);
 			this.contextMenuDeleteFile.Size = new System.Drawing.Size(176, 70);
             //
             // sendToPocketPCToolStripMenuItem1
@@ -261,6 +262,7 @@ namespace ALRITRA
             this.contextMenuSendToPPC.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
                                 this.sendToPocketPCToolStripMenuItem});
 			this.contextMenuSendToPPC.Name = "contextMenuSendToPPC";
+			this.contextMenuSendToPPC.Opening += new System.ComponentModel.CancelEventHandler(this.sendToPocketPCToolStripMenuItem1_DropDownOpening);
 			this.contextMenuSendToPPC.Size = new System.Drawing.Size(176, 26);
             //
             // sendToPocketPCToolStripMenuItem
@@ -781,10 +783,9 @@ namespace ALRITRA
 		}
 
 		private void sendToPocketPCToolStripMenuItem1_DropDownOpening(object sender, EventArgs e) {
-			ToolStripMenuItem tsmi = (ToolStripMenuItem)sender;
 			// The item is enabled from the connection state at the moment the menu opens, not kept
 			// in sync afterwards.
-			tsmi.Enabled = Form1.pocketPC.Connected;
+			sendToPocketPCToolStripMenuItem.Enabled = sendToPocketPCToolStripMenuItem1.Enabled = Form1.pocketPC.Connected;
 		}
 
 		private void BrowserProps_HelpRequested(object sender, HelpEventArgs hlpevent) {

@@ -184,6 +184,8 @@ namespace ALRITRA
                     btnUp.Enabled = btnDown.Enabled = false;
 
                     btnDelete.Enabled = task[ixTask].waypoints.Count > 0;
+                    // No leg is drawn to the mouse now, so none is counted in the distance.
+                    task[ixTask].distFloatingLeg = 0;
                     taskGrid.SelectedObject = task[ixTask];
                     hdrStrip.HeaderText = task[ixTask].Name;
                     fMouseDrawTaskLeg = false;

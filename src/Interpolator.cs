@@ -65,7 +65,7 @@ namespace ALRITRA
 				ixLog++;
 			}
 			// Requires at least one fix after the found one so a start/end pair can be formed; a
-			// log with no fix above 10 TAS stops here and no glider is created.
+			// log with no fix above 10 TAS stops here, no glider is created and ReadLog refuses it.
 			if (ixLog >= log._log.Length - 1)	// we didnt find valid fix pair
 				return;
 			// display in table
@@ -246,18 +246,20 @@ namespace ALRITRA
 			if (this._drawArgs == null)
 				return;
 
-			// Advancing past the end pins the index to the last fix and marks playback finished.
-			if (this.ixLog + iAdvance > this.log._log.Length)
+			// Advancing onto or past the last fix pins the index to it and marks playback finished.
+			if (this.ixLog + iAdvance >= this.log._log.Length - 1)
 			{
 				this.ixLog = this.log._log.Length-1;
 				this._PlayState = PlayState.Finished; // max
+				return;
 			}
 			else if (this.ixLog+iAdvance < 0)
 				this.ixLog = 0;
 			else
 				this.ixLog += iAdvance;
 
-			NewPair(iAdvance * 1000);
+			// The index has moved already: zero keeps it while the pair is set up there.
+			NewPair(0);
 			Update(this._drawArgs);
 		}
 

@@ -849,7 +849,8 @@ namespace ALRITRA
                         // derived course and speed of every fix.
                         ComputeLeftRightWind(_hdr._fZentaNixPRO);
                         Inter.OnNewLog();
-                        return true;
+                        // A log in which the glider never moves gets no glider and is refused.
+                        return Inter.glider != null;
                     }
                     return false;
                 }

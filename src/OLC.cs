@@ -797,8 +797,8 @@ namespace ALRITRA
                         break;
                     case CTask.OPTIMIZEDFOR.OLC_FAI:
                         // The FAI result is turned into a closed triangle: the points at positions
-                        // 1, 2 and 3, then back to 1. Fewer than five points leave the FAI result
-                        // unshown.
+                        // 1, 2 and 3, then back to 1. Fewer than five points (no triangle) clear
+                        // the FAI result of an earlier log.
                         if (op.optimizedTask.waypoints.Count >= 5)
                         {
                             CTask fai = new CTask();
@@ -812,6 +812,12 @@ namespace ALRITRA
                             op.InsertTaskIntoDeclaration();
                             Form1.browserOLC.hdrFAI.HeaderText = "OLC FAI: " + fai.Km;
                             Form1.wpConfig.OLCDeclaration.RawpointsFAI = op.TaskPoints;
+                        }
+                        else
+                        {
+                            op.InsertTaskIntoDeclaration();
+                            Form1.browserOLC.hdrFAI.HeaderText = "";
+                            Form1.wpConfig.OLCDeclaration.RawpointsFAI = 0;
                         }
                         break;
                 }

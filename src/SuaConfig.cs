@@ -127,6 +127,9 @@ namespace ALRITRA {
 
 			sua[14] = new SuaConfig();
 			sua[14].Init("Warning", Color.Red, false);
+
+			for (int ix = 0; ix < sua.Length; ix++)
+				sua[ix]._ix = ix;
 		}
 
 		public void Serialize(string FileName)

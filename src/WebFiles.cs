@@ -144,6 +144,17 @@ namespace ALRITRA {
 			return null;
 		}
   
+		// A damaged database is reported and skipped, so the others are still read.
+		void ReadAv(string s)
+		{
+			try {
+				AvDb.ReadAv(s);
+			} catch (Exception e) {
+				_mf.Status(string.Format("Reading of {0} failed. {1}", s, e.Message));
+				System.Threading.Thread.Sleep(1000);
+			}
+		}
+
 		public void DownloadSetupFiles()
 		{
 			// first, read available AV databases
@@ -153,25 +164,25 @@ namespace ALRITRA {
 			if (s != null)
 			{
 				_mf.Status(prefix+s );
-				AvDb.ReadAv(s);
+				ReadAv(s);
 			}
 			s = FindNewestFile(datapath, "USA_*.wa1");
 			if (s != null)
 			{
 				_mf.Status(prefix+s );
-				AvDb.ReadAv(s);
+				ReadAv(s);
 			}
 			s = FindNewestFile(datapath, "USA2_*.wa1");
 			if (s != null)
 			{
 				_mf.Status(prefix+s );
-				AvDb.ReadAv(s);
+				ReadAv(s);
 			}
 			s = FindNewestFile(datapath, "WPOther_*.wa1");
 			if (s != null)
 			{
 				_mf.Status(prefix+s );
-				AvDb.ReadAv(s);
+				ReadAv(s);
 			}
 			// user files
 			foreach (var v in Form1.wpConfig.UserSua) {

@@ -976,7 +976,9 @@ namespace ALRITRA
         static private void FetchPointDataUserWaypoints(QuadSet Q)
         {
             // This is run by the QuadSet as its init delegate. It needs userWaypointFiles to be
-            // set, which LoadUserWaypointFiles does before creating the set.
+            // set, which LoadUserWaypointFiles does before creating the set. The set is emptied
+            // first: a file added before this first run has put its points there already.
+            Q.Reset();
             foreach (CUserWaypointFile wptFile in AvDb.userWaypointFiles)
             {
                 if (wptFile.UserWaypoints_List.Count == 0) continue;
@@ -1064,6 +1066,11 @@ namespace ALRITRA
                 
         static internal void SelectAirport(object o)
         {
+            if (o is CAirport)
+            {
+                CAirport airport = (CAirport)o;
+                if (AvDb.drawArgs != null) AvDb.drawArgs.WorldCamera.SetPosition(airport.m_C.dLat, airport.m_C.dLon, 0, Double.NaN, Double.NaN, 0);
+            }
         }
 
         static internal void SelectSUA(object o)

@@ -459,7 +459,10 @@ namespace ALRITRA.Tests
 				Assert.Equal("17C-35C 3000x45m Asphalt", graz.Runway1);
 				Assert.Equal("Tower 118.200 0500-2100", graz.Radio1);
 				Assert.Equal("Misc: Gliders call Graz Tower", graz.Remark1);
+				Assert.Equal(46.9911, s.Window.DrawArgs.WorldCamera.Latitude.Degrees, 3);
+				Assert.Equal(15.4396, s.Window.DrawArgs.WorldCamera.Longitude.Degrees, 3);
 
+				s.Frame(46.5, 14.9, 200000);
 				Vector3 p = s.Window.DrawArgs.WorldCamera.Project(MathEngine.SphericalToCartesian(46.2237, 14.4576, 6378137.0));
 				DrawArgs.LastMousePosition = new System.Drawing.Point((int)p.X, (int)p.Y);
 				Assert.True(AvDb.renderObject.PerformSelectionAction(s.Window.DrawArgs));
@@ -545,6 +548,9 @@ namespace ALRITRA.Tests
 				TreeNode fileNode = AvDbStart.Child(s.Node("UserWaypointFiles"), file);
 				Assert.Equal(new string[] { "KRANJ Kranj", "DOBR Dobrova" }, AvDbStart.Texts(fileNode));
 				Assert.Equal(new string[] { file }, Form1.wpConfig.UserWaypointFiles);
+				// added before the camera first came low enough to list user waypoints: each once
+				s.Frame(46.2, 14.4, 200000);
+				Assert.Equal(new string[] { "KRANJ Kranj", "DOBR Dobrova" }, AvDbStart.Texts(s.Node("UserWaypoints")));
 
 				s.Tree.SelectedNode = fileNode.Nodes[0];
 				Assert.Equal(46.24, s.Window.DrawArgs.WorldCamera.Latitude.Degrees, 6);
@@ -631,19 +637,31 @@ namespace ALRITRA.Tests
 		{
 			using (AvDbStart s = new AvDbStart())
 			{
-				s.Run();
-				SuaConfig classD = (SuaConfig)AvDbStart.Child(s.Node("Airspace"), "Class D").Tag;
-				Assert.Same(AvDb.suaConfig.sua[(int)SUATYPE.SUA_D], classD);
-				AvDbStart.Edit(classD, "Visible", true);
-				AvDbStart.Edit(classD, "suaColor", Color.Orange);
-				AvDbStart.Edit(classD, "Opacity", (byte)200);
+				s.Run(s.Sample());
+				s.Frame(46.5, 14.9, 200000);
+				TreeNode node = AvDbStart.Child(s.Node("Airspace"), "Class C");
+				s.Tree.SelectedNode = node;
+				SuaConfig classC = (SuaConfig)node.Tag;
+				Assert.Same(AvDb.suaConfig.sua[(int)SUATYPE.SUA_C], classC);
+				AvDbStart.Edit(classC, "Visible", false);
+				AvDbStart.Edit(classC, "suaColor", Color.Orange);
+				AvDbStart.Edit(classC, "Opacity", (byte)200);
+				// the grid tells the panel of the new colour: the class's airspace takes it at once
+				GridItem item = s.Grid.SelectedGridItem;
+				while (item.Parent != null) item = item.Parent;
+				Func<GridItem, IEnumerable<GridItem>> all = null;
+				all = i => new[] { i }.Concat(i.GridItems.Cast<GridItem>().SelectMany(all));
+				typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(s.Grid,
+					new object[] { new PropertyValueChangedEventArgs(all(item).First(i => i.Label == "suaColor"), Color.Magenta) });
+				CSUA lowg = (CSUA)AvDbStart.Child(node, "LOWG CTR (LOWGCTR)").Tag;
+				Assert.Equal((200 << 24) + (Color.Orange.ToArgb() & 0xffffff), lowg.linePoints[0].Color);
 				AvDb.Closing();
 
 				SuaConfigAll read;
 				using (FileStream fs = System.IO.File.OpenRead(AvDb.suaconfigFileName))
 					read = (SuaConfigAll)new XmlSerializer(typeof(SuaConfigAll)).Deserialize(fs);
-				SuaConfig d = read.sua[(int)SUATYPE.SUA_D];
-				Assert.True(d.Visible);
+				SuaConfig d = read.sua[(int)SUATYPE.SUA_C];
+				Assert.False(d.Visible);
 				Assert.Equal(200, d.Opacity);
 				Assert.Equal(Color.Orange.ToArgb(), d.icolor);
 			}

@@ -193,6 +193,10 @@ namespace ALRITRA.Tests
                 Assert.StartsWith("Reading of " + bad + " failed.", p.StatusText);
                 p.Logs.OpenLogFile(Path.Combine(p.Dir, "missing.igc"));
                 Assert.StartsWith("Reading of ", p.StatusText);
+                // a logger left on at the airfield: the glider never moves
+                string still = Tests.Igc.Write(p.Dir, "still.igc", null, (160, 0, 0, 0));
+                p.Logs.OpenLogFile(still);
+                Assert.Equal("Reading of " + still + " failed.", p.StatusText);
                 Assert.Equal(1, p.Grid.Rows.Count);
                 Assert.Equal(2, p.Files.Items.Count);
                 Assert.Single(p.Logs.openLogs);
@@ -255,13 +259,18 @@ namespace ALRITRA.Tests
                 p.Frames(300);
                 Assert.Equal(paused, row[2].Value);
                 p.Click("toolStripBack");
-                string first = Tools.TimestampToTimeString(p.Logs.openLogs[0].log[0].TimeStamp);
-                Assert.Equal(first, row[2].Value);
+                int first = p.Logs.openLogs[0].log[0].TimeStamp;
+                Assert.Equal(Tools.TimestampToTimeString(first), row[2].Value);
+                // each press moves 300 s of log, whatever the speed
                 speed.DropDownItems["animationSpeed1"].PerformClick();
                 p.Click("toolStripForward");
-                Assert.NotEqual(first, row[2].Value);
-
+                Assert.Equal(Tools.TimestampToTimeString(first + 300), row[2].Value);
                 speed.DropDownItems["animationSpeed200"].PerformClick();
+                p.Click("toolStripForward");
+                Assert.Equal(Tools.TimestampToTimeString(first + 600), row[2].Value);
+                p.Click("toolStripBack");
+                Assert.Equal(Tools.TimestampToTimeString(first + 300), row[2].Value);
+
                 p.Click("toolStripPlay");
                 p.Frames(10000, () => "-284m".Equals(row[8].Value));
                 Assert.Equal(new object[] { "Straight", "0:04:44", "-284m", "30.4" },

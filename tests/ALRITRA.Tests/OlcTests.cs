@@ -144,26 +144,29 @@ namespace ALRITRA.Tests
 			typeof(BrowserTasks).GetMethod("Window3D_Load", BindingFlags.NonPublic | BindingFlags.Instance)
 				.Invoke(Form1.browserTasks, new object[] { null, EventArgs.Empty });
 			List<int[]> fixes = Flight();
-			Log log = ReadLog(WriteIgc(fixes));
 
 			// The completion comes back to this thread through its message queue, as in the program.
-			SynchronizationContext saved = SynchronizationContext.Current;
-			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-			try
+			Action<List<int[]>> compute = f =>
 			{
-				olc.SetFlightLog(log);
-				olc.Compute(new ToolStripProgressBar());
-				DateTime deadline = DateTime.Now.AddSeconds(60);
-				while (olc.fOptimizationInProgress && DateTime.Now < deadline)
+				SynchronizationContext saved = SynchronizationContext.Current;
+				SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+				try
 				{
-					Application.DoEvents();
-					Thread.Sleep(5);
+					olc.SetFlightLog(ReadLog(WriteIgc(f)));
+					olc.Compute(new ToolStripProgressBar());
+					DateTime deadline = DateTime.Now.AddSeconds(60);
+					while (olc.fOptimizationInProgress && DateTime.Now < deadline)
+					{
+						Application.DoEvents();
+						Thread.Sleep(5);
+					}
 				}
-			}
-			finally
-			{
-				SynchronizationContext.SetSynchronizationContext(saved);
-			}
+				finally
+				{
+					SynchronizationContext.SetSynchronizationContext(saved);
+				}
+			};
+			compute(fixes);
 
 			// Release is detected on the first fix after the turn at A (R). The Classic route runs
 			// R-B-C-A, padded at R to six waypoints, so its last leg ends on the sixth and counts
@@ -182,6 +185,12 @@ namespace ALRITRA.Tests
 			Assert.Equal("11:02:10", decl.TimeFinish_UTC);
 			Assert.Equal("1001", decl.DepartureAirport_ID);
 			Assert.Equal("Home Field", decl.DepartureAirport_Name);
+
+			// A local flight next, out to A and back: no triangle, so no FAI result remains.
+			compute(fixes.Take(6 + 8).Concat(fixes.Take(6 + 8).Reverse()).ToList());
+			Assert.Equal("", olc.hdrFAI.HeaderText);
+			Assert.Equal(0, decl.RawpointsFAI);
+			Assert.Equal("", decl.Waypoint1FAI);
 		}
 
 		[Fact]

@@ -49,14 +49,24 @@ namespace ALRITRA.Tests
         }
 
         /// <summary>
-        /// "Send To Pocket PC" on the file's node, as the user picks it from the node's menu.
+        /// Opens the file node's menu and closes it again; returns its "Send To Pocket PC".
         /// </summary>
-        void SendFile()
+        ToolStripItem OpenMenu()
         {
             TreeView tree = (TreeView)_settings.Controls.Find("treeSettings", true)[0];
             TreeNode node = tree.Nodes.Find("AvDb", true)[0].Nodes[0];
             tree.SelectedNode = node;
-            node.ContextMenuStrip.Items[0].PerformClick();
+            node.ContextMenuStrip.Show(tree, System.Drawing.Point.Empty);
+            node.ContextMenuStrip.Close();
+            return node.ContextMenuStrip.Items[0];
+        }
+
+        /// <summary>
+        /// "Send To Pocket PC" on the file's node, as the user picks it from the node's menu.
+        /// </summary>
+        void SendFile()
+        {
+            OpenMenu().PerformClick();
         }
 
         string Status { get { return Form1.pocketPC.Controls.Find("labelStatus", true)[0].Text; } }
@@ -66,6 +76,8 @@ namespace ALRITRA.Tests
         [Fact]
         public void SendPutsFileIntoMyDocumentsAndListsIt()
         {
+            // the menu opened before the device is connected, and again after
+            Assert.False(OpenMenu().Enabled);
             Directory.CreateDirectory(_device);
             Start.Pump(() => Status.StartsWith("Device connected"));
             Assert.True(Form1.browserTasks.buttonPPC.Enabled);

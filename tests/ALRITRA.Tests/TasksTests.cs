@@ -238,6 +238,13 @@ namespace ALRITRA.Tests
 				Assert.Equal(0, s.Tasks.ixPointAndClickTask);
 				TasksStart.Click(s.Bravo);
 				Assert.Equal(new[] { "Alpha", "Charlie", "Bravo" }, TasksStart.Names(t));
+
+				// The globe drew the leg to the mouse from the last point; the task selected draws
+				// none, and shows the legs alone.
+				t.distFloatingLeg = 5000;
+				s.Tree.SelectedNode = t.node;
+				Assert.Same(t, s.Tasks.taskGrid.SelectedObject);
+				Assert.Equal(string.Format("{0:f1}km", t.waypoints[2].distanceTask / 1000F), t.Km);
 			}
 		}
 

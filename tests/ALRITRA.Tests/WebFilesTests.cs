@@ -139,6 +139,34 @@ namespace ALRITRA.Tests
 		}
 
 		[Fact]
+		public void DamagedDatabaseIsReportedAndTheOthersAreStillRead()
+		{
+			// the name the program asks for (MONO_IOMAP resolves it in the start command)
+			string avdb = Path.Combine(_dir, @"Data\AvDb");
+			Directory.CreateDirectory(avdb);
+			string bad = Path.Combine(avdb, "Europe_1.wa1");
+			Wa1Writer.WriteSample(bad, "bad");
+			byte[] b = File.ReadAllBytes(bad);
+			BitConverter.GetBytes(99).CopyTo(b, BitConverter.ToInt32(b, 512 + 4 + 40) + 4);
+			File.WriteAllBytes(bad, b);
+			Wa1Writer.WriteSample(Path.Combine(avdb, "USA_1.wa1"), "good");
+			string user = Path.Combine(_dir, "user.txt");
+			File.WriteAllText(user, Wa1Writer.OpenAir);
+			Form1.wpConfig.UserSua.Add(user);
+			AvDb.GenerateDatabase();
+			int airports = AvDb.Airports.Length, suas = SuaDir.GetNumberOfLoadedSUAs();
+			List<string> status = new List<string>();
+			((StatusStrip)_mf.Controls.Find("statusStrip1", true)[0]).Items["toolStripStatusLabel1"].TextChanged += (s, e) => status.Add(((ToolStripItem)s).Text);
+
+			WebFiles.srcSetupFilesDir = "http://127.0.0.1:" + FreePort() + "/";
+			Assert.Null(Download());
+			Assert.Contains("Reading of " + bad + " failed. Corrupted Aviation Database file", status);
+			Assert.Equal("Off-line", StatusText());
+			Assert.Equal(airports + 3, AvDb.Airports.Length);
+			Assert.Equal(suas + 2 + 3, SuaDir.GetNumberOfLoadedSUAs());
+		}
+
+		[Fact]
 		public void NoServerIsOffLine()
 		{
 			WebFiles.srcSetupFilesDir = "http://127.0.0.1:" + FreePort() + "/";
