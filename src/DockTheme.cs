@@ -9,9 +9,10 @@ namespace ALRITRA
 	/// <summary>
 	/// Stands in for a DockPanelSuite theme package (none is served): the dock panel shows nothing
 	/// until its Theme is set, and a theme must set every factory of its Extender. This one gives
-	/// plain controls in system colours: tab strips and captions that draw their texts, the edge
-	/// strips of hidden panels, splitters, and the drop targets and outline of a drag (the library
-	/// turns dragging panels off under Mono, so these two show only on Windows).
+	/// plain controls in system colours: tab strips and captions that draw their texts (captions
+	/// with close and pin buttons), the edge strips of hidden panels, splitters, and the drop
+	/// targets and outline of a drag (the library turns dragging panels off under Mono, so these
+	/// two show only on Windows).
 	/// </summary>
 	public class DockTheme : ThemeBase
 	{
@@ -105,12 +106,23 @@ namespace ALRITRA
 			}
 		}
 
-		/// <summary>The pane's caption: its text on the caption colour.</summary>
+		/// <summary>
+		/// The pane's caption: its text on the caption colour, then the buttons that pin the pane
+		/// (docked, or hidden at its edge) and close its active panel. Being child controls, the
+		/// buttons keep their clicks from the caption's drag.
+		/// </summary>
 		class Caption : DockPaneCaptionBase
 		{
+			readonly CaptionButton _pin;
+			readonly CaptionButton _close;
+
 			public Caption(DockPane pane) : base(pane)
 			{
 				SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+				_pin = new CaptionButton(true, (s, e) => DockPane.DockState = DockHelper.ToggleAutoHideState(DockPane.DockState));
+				_close = new CaptionButton(false, (s, e) => DockPane.CloseActiveContent());
+				Controls.Add(_pin);
+				Controls.Add(_close);
 			}
 
 			protected override int MeasureHeight()
@@ -118,18 +130,74 @@ namespace ALRITRA
 				return Font.Height + TabPadding;
 			}
 
+			protected override void OnLayout(LayoutEventArgs levent)
+			{
+				_close.Bounds = new Rectangle(Width - Height, 0, Height, Height);
+				_pin.Bounds = new Rectangle(Width - 2 * Height, 0, Height, Height);
+				base.OnLayout(levent);
+			}
+
 			protected override void OnRefreshChanges()
 			{
-				Invalidate();
+				// A floating pane or a document cannot hide at an edge.
+				_pin.Visible = !DockPane.IsFloat && DockPane.DockState != DockState.Document;
+				Invalidate(true);
 			}
 
 			protected override void OnPaint(PaintEventArgs e)
 			{
 				bool active = DockPane.IsActivated;
+				Rectangle text = new Rectangle(0, 0, (_pin.Visible ? _pin : _close).Left, Height);
 				e.Graphics.FillRectangle(active ? SystemBrushes.ActiveCaption : SystemBrushes.InactiveCaption, ClientRectangle);
-				TextRenderer.DrawText(e.Graphics, DockPane.CaptionText, Font, ClientRectangle,
+				TextRenderer.DrawText(e.Graphics, DockPane.CaptionText, Font, text,
 					active ? SystemColors.ActiveCaptionText : SystemColors.InactiveCaptionText,
 					TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
+			}
+
+			/// <summary>
+			/// A button on the caption: a cross, or a pin, upright while the pane is docked and lying
+			/// while it hides at its edge.
+			/// </summary>
+			class CaptionButton : Control
+			{
+				readonly bool _isPin;
+
+				public CaptionButton(bool isPin, System.EventHandler click)
+				{
+					_isPin = isPin;
+					Click += click;
+					SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+				}
+
+				protected override void OnPaint(PaintEventArgs e)
+				{
+					DockPane pane = ((Caption)Parent).DockPane;
+					bool active = pane.IsActivated;
+					Graphics g = e.Graphics;
+					g.FillRectangle(active ? SystemBrushes.ActiveCaption : SystemBrushes.InactiveCaption, ClientRectangle);
+					Rectangle r = Rectangle.Inflate(ClientRectangle, -Height / 4, -Height / 4);
+					int mid = r.X + r.Width / 2;
+					int collar = r.Y + r.Height / 2;
+					using (Pen pen = new Pen(active ? SystemColors.ActiveCaptionText : SystemColors.InactiveCaptionText))
+					{
+						if (!_isPin)
+						{
+							g.DrawLine(pen, r.Left, r.Top, r.Right, r.Bottom);
+							g.DrawLine(pen, r.Left, r.Bottom, r.Right, r.Top);
+							return;
+						}
+						if (pane.IsAutoHide)
+						{
+							// Turned a quarter round the centre: the needle points left.
+							g.TranslateTransform(mid, collar);
+							g.RotateTransform(90);
+							g.TranslateTransform(-mid, -collar);
+						}
+						g.DrawRectangle(pen, mid - r.Width / 4, r.Top, r.Width / 2, collar - r.Top);
+						g.DrawLine(pen, r.Left, collar, r.Right, collar);
+						g.DrawLine(pen, mid, collar, mid, r.Bottom);
+					}
+				}
 			}
 		}
 

@@ -936,6 +936,9 @@ namespace ALRITRA
 			WorldWind.World.Settings.VerticalExaggeration = 3.0f;
 			// This puts updating the worldWindow into the message pump.
 			Application.Idle += new System.EventHandler(window3D.worldWindow.OnApplicationIdle);
+			// Under Mono the map buttons keep stale places under the grip and Zoom In until the
+			// strip is laid out again.
+			toolStrip2.PerformLayout();
 			fInLoad = false;
 		}
 

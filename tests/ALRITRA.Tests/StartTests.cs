@@ -183,6 +183,10 @@ namespace ALRITRA.Tests
             using (var p = new Start())
             {
                 p.Run();
+                // The map buttons lie after Zoom Out, where they are drawn and clicked.
+                int zoomOutRight = p.Item("toolStrip2", "toolStripZoomOut").Bounds.Right;
+                Assert.True(p.Item("toolStrip2", "toolbtn2d").Bounds.X >= zoomOutRight);
+                Assert.True(p.Item("toolStrip2", "toolbtn3d").Bounds.X >= zoomOutRight);
                 WorldWind.Camera.CameraBase camera = p.Mf.window3D.worldWindow.DrawArgs.WorldCamera;
                 double altitude = camera.Altitude;
                 p.Item("toolStrip2", "toolStripZoomIn").PerformClick();
