@@ -24,6 +24,7 @@ namespace ALRITRA {
 		string	_srcDir;
 		Form1	_mf;
 		int		_countDownloadedFiles;
+		string	_avDbError;
 
 		public WebFiles(Form1 mf)
 		{
@@ -150,8 +151,8 @@ namespace ALRITRA {
 			try {
 				AvDb.ReadAv(s);
 			} catch (Exception e) {
-				_mf.Status(string.Format("Reading of {0} failed. {1}", s, e.Message));
-				System.Threading.Thread.Sleep(1000);
+				_avDbError = string.Format("Reading of {0} failed. {1}", s, e.Message);
+				_mf.Status(_avDbError);
 			}
 		}
 
@@ -191,6 +192,11 @@ namespace ALRITRA {
 			}
 			// final pass
 			AvDb.GenerateDatabase();
+			if (_avDbError != null)
+			{	// shown again once all are read, long enough to be seen
+				_mf.Status(_avDbError);
+				System.Threading.Thread.Sleep(1000);
+			}
 
 			// ok, continue downloading setup files...
 			_mf.Status("Verifying Setup Files...");
