@@ -40,8 +40,8 @@ namespace ALRITRA
         private System.Windows.Forms.ToolStripMenuItem sendToPocketPCToolStripMenuItem1;
 
 		/// <summary>
-		/// Set while AddTreeNode reselects a rebuilt node, so AfterSelect does not treat it as a
-		/// user click that recenters the map or reloads the grid.
+		/// Set while a list is cleared or AddTreeNode reselects a rebuilt node, so AfterSelect does
+		/// not treat it as a user click that recenters the map or reloads the grid.
 		/// </summary>
 		private bool fIgnoreSelect=false;
 
@@ -504,6 +504,8 @@ namespace ALRITRA
 				BeginInvoke(d, new object[] { tnc });
 			}
 			else {
+				// Mono selects another node when the selected one is cleared; that is no click.
+				fIgnoreSelect = true;
 				try {
 					// Exceptions from Clear are discarded, so a failed clear leaves the old nodes
 					// in place without error.
@@ -511,6 +513,7 @@ namespace ALRITRA
 				}
 				catch {
 				}
+				fIgnoreSelect = false;
 			}
 		}
 

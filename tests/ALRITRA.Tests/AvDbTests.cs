@@ -490,6 +490,32 @@ namespace ALRITRA.Tests
 		}
 
 		[Fact]
+		public void ClickedAirportOrAirspaceStaysSelectedWhenTheListsAreRebuilt()
+		{
+			using (AvDbStart s = new AvDbStart())
+			{
+				s.Run(s.Sample());
+				s.Frame(46.5, 14.9, 200000);
+				// Each is listed before another, which Mono selects when its list is cleared.
+				foreach (Func<TreeNode> node in new Func<TreeNode>[] {
+					() => AvDbStart.Child(s.Node("Airports"), "Ljubljana LJLJ"),
+					() => AvDbStart.Child(AvDbStart.Child(s.Node("Airspace"), "Class C"), "LJLJ CTR (LJLJCTR)") })
+				{
+					s.Tree.SelectedNode = node();
+					object o = s.Tree.SelectedNode.Tag;
+					double lat = s.Window.DrawArgs.WorldCamera.Latitude.Degrees;
+					double lon = s.Window.DrawArgs.WorldCamera.Longitude.Degrees;
+					System.Threading.Thread.Sleep(1600); // the lists are rebuilt at most every 1.5 s
+					s.Window.OnApplicationIdle(null, EventArgs.Empty);
+					Assert.Same(o, s.Tree.SelectedNode.Tag);
+					Assert.Same(o, s.Grid.SelectedObject);
+					Assert.Equal(lat, s.Window.DrawArgs.WorldCamera.Latitude.Degrees, 3);
+					Assert.Equal(lon, s.Window.DrawArgs.WorldCamera.Longitude.Degrees, 3);
+				}
+			}
+		}
+
+		[Fact]
 		public void UserAirspaceFileAddedIsListedViewedRemovedAndReadAtNextStart()
 		{
 			using (AvDbStart s = new AvDbStart())
