@@ -30,8 +30,8 @@ namespace ALRITRA
 			af.rwydir |= (byte)((i << 1)); // further rwy dir bits above the first
 			af.supgerman = (byte)((abyte & 4) > 0 ? 1 : 0);
 			af.prefrwy = (byte)(((abyte & 56) >> 3));
-			// Mask 192 shifted by 7 keeps bit 7 and discards bit 6.
-			af.type = (byte)(((abyte & 192) >> 7));
+			// the two top bits, 6 and 7
+			af.type = (byte)(((abyte & 192) >> 6));
 			inp.ReadByte(); inp.ReadByte(); // skip the two remaining bytes
 			return af;
 		}

@@ -795,9 +795,8 @@ namespace ALRITRA
 				// On a first run, or with an unreadable file, default settings are used instead.
 				try
 				{
-					FileStream fs = new FileStream(wpconfigFile, FileMode.Open);
-					wpConfig = (WPSettings)serializer.Deserialize(fs);
-					fs.Close();
+					using (FileStream fs = new FileStream(wpconfigFile, FileMode.Open))
+						wpConfig = (WPSettings)serializer.Deserialize(fs);
 				}
 				catch ( Exception )
 				{
@@ -830,6 +829,7 @@ namespace ALRITRA
 						System.Threading.Thread.Sleep(50);
 					}
 					Application.Exit();
+					return;
 				}
                 logManager = new LogManager(
                     btnColoring, btnFiles, window3D.flightGridView, window3D.worldWindow, dockPanel, fileName);
@@ -1119,27 +1119,17 @@ namespace ALRITRA
 		}
 
 		/// <summary>
-		/// Each save step runs only if every step before it succeeded. The first exception silently
-		/// skips all later saves.
+		/// Each save step is tried on its own, so a step that fails skips none of the later saves.
 		/// </summary>
 		private void Form1_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			try
-			{
-                if (logManager != null)
-                {
-                    logManager.OnFormClosing();
-                }
-				dockPanel.SaveAsXml(dockconfigFile);
-				wpConfig.Serialize(wpconfigFile);
-				browserTasks.SaveTasks();
-				browserPC.OnExit();
-				AvDb.Closing();
-			}
 			// First launch may not have config set to save
-			catch (Exception )
-			{
-			}
+			try { if (logManager != null) logManager.OnFormClosing(); } catch (Exception ) { }
+			try { dockPanel.SaveAsXml(dockconfigFile); } catch (Exception ) { }
+			try { wpConfig.Serialize(wpconfigFile); } catch (Exception ) { }
+			try { browserTasks.SaveTasks(); } catch (Exception ) { }
+			try { browserPC.OnExit(); } catch (Exception ) { }
+			try { AvDb.Closing(); } catch (Exception ) { }
 		}
 
 		private void pCBrowserToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1453,7 +1443,7 @@ namespace ALRITRA
 
                     // flight table -> show all rows
                     var flightTableHeightPx = 28 + window3D.flightGridView.Rows.Count * window3D.flightGridView.Rows[0].Height;
-                    window3D.splitContainer1.SplitterDistance = window3D.Height - flightTableHeightPx;
+                    window3D.splitContainer1.SplitterDistance = Math.Max(window3D.splitContainer1.Panel1MinSize, window3D.Height - flightTableHeightPx);
                 }
                 else
                 {

@@ -59,8 +59,8 @@ namespace ALRITRA {
 						File.Delete(dstFile);
 					File.Move(tmpFileName, dstFile);
 				}
+				_mf.Status("Download OK.");
 			}
-			_mf.Status("Download OK.");
 		}
 
 		void ProcessFile(XmlNode n)
@@ -74,6 +74,7 @@ namespace ALRITRA {
 				}
 			}
 			string	dstFile = Path.Combine(_dstDir, n.InnerText);
+			if (!InExePath(dstFile)) return;
 			if (File.Exists(dstFile) && !fReplace) return;
 			string srcFile	= Path.Combine(_srcDir,n.InnerText);
 			if (n.InnerText == "OLC_Glider_Index.7z") {
@@ -84,6 +85,12 @@ namespace ALRITRA {
 				Form1.browserOLC.fSetupComplete = true;
 				Form1.browserOLC.hdrClassic.HeaderText = "Restart ZentaNix 3D.";
 			}
+		}
+
+		// a path named by the setup list stays inside the program folder
+		static bool InExePath(string path)
+		{
+			return Path.GetFullPath(path).StartsWith(Path.GetFullPath(ExePath) + Path.DirectorySeparatorChar);
 		}
 
 		void ProcessFileNode(XmlNode xNode)
@@ -98,6 +105,7 @@ namespace ALRITRA {
 							ProcessFile(n);
 							break; // finished processing file
 						}
+						if (!InExePath(Path.Combine(_dstDir, dirName))) break;
 						// save
 						string saveSrcDir = _srcDir;
 						_srcDir = Path.Combine(_srcDir, dirName);
@@ -247,7 +255,9 @@ namespace ALRITRA {
 				MessageBox.Show("Setup files have been updated. Please restart ZentaNix 3D.", "Setup update OK.", 
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
-			} catch { };
+			} catch (Exception e) {
+				_mf.Status(string.Format("Setup failed. {0}", e.Message));
+			};
 		}
 
 		private void UpdateProgress(int pos, int total)

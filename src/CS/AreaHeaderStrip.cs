@@ -99,6 +99,10 @@ namespace CS
 		/// mutates it instead of replacing it.
 		/// </summary>
 		private HeaderRenderer	_renderer;
+		/// <summary>
+		/// The label's font made for the current style; released when replaced and at Dispose.
+		/// </summary>
+		private Font			_font;
 		private System.ComponentModel.IContainer components;
 
 		/// <summary>
@@ -204,12 +208,13 @@ namespace CS
 			// Check that the label has been created
 			if(_headerText != null)
 			{
+				Font oldFont = _font;
 				// Large draws white text on the dark gradient, the other style black text on the
 				// light one; each height fits its font.
 				if(_headerStyle == AreaHeaderStyle.Large)
 				{
 					// Large headers
-					_headerText.Font = new Font("Arial", 12, FontStyle.Bold);
+					_headerText.Font = _font = new Font("Arial", 12, FontStyle.Bold);
 					ForeColor = Color.White;
 					// Assigning Height here overrides the height that comes from docking and from
 					// the label's size.
@@ -218,10 +223,11 @@ namespace CS
 				else
 				{
 					// Small headers
-					_headerText.Font = new Font("Tahoma", 10);
+					_headerText.Font = _font = new Font("Tahoma", 10);
 					ForeColor = Color.Black;
 					Height = 19;
 				}
+				if(oldFont != null) oldFont.Dispose();
 			}
 		}
 		 
@@ -231,10 +237,10 @@ namespace CS
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			// Disposes only the designer container; the fonts created in SetHeaderStyle are not
-			// disposed here.
+			// Disposes the designer container, and the font made in SetHeaderStyle after the label.
 			if(disposing && components != null) components.Dispose();
 			base.Dispose(disposing);
+			if(disposing && _font != null) _font.Dispose();
 		}
 
 		private void InitializeComponent()

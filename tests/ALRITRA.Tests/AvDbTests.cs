@@ -729,6 +729,28 @@ namespace ALRITRA.Tests
 		}
 
 		[Fact]
+		public void Wa1ReaderSkipsAnAirspacePointerPastTheDirectory()
+		{
+			using (AvDbStart s = new AvDbStart())
+			{
+				s.Globe();
+				AvDb.GenerateDatabase();
+				int airports = AvDb.Airports.Length, suas = SuaDir.GetNumberOfLoadedSUAs();
+				string file = Path.Combine(s.Dir, "Europe_3.wa1");
+				Wa1Writer.WriteSample(file, Guid.NewGuid().ToString("N").Substring(0, 6));
+				// a directory one entry short: Austria's second airspace points past its end
+				byte[] b = System.IO.File.ReadAllBytes(file);
+				BitConverter.GetBytes(1).CopyTo(b, 512 + 4 + 2 * 52 + 4);
+				System.IO.File.WriteAllBytes(file, b);
+				AvDb.ReadAv(file);
+				AvDb.GenerateDatabase();
+
+				Assert.Equal(new string[] { "Ljubljana", "Maribor", "Graz" }, AvDb.Airports.Skip(airports).Select(x => x.AirportName).ToArray());
+				Assert.Equal(suas + 1, SuaDir.GetNumberOfLoadedSUAs());
+			}
+		}
+
+		[Fact]
 		public void Wa1ReaderRejectsAFileWithoutAirspaceDirectoryOrWithAnUnknownSection()
 		{
 			using (AvDbStart s = new AvDbStart())

@@ -50,7 +50,7 @@ namespace ALRITRA.Tests
         public void AirportFlagsUnpackBits()
         {
             // 0b1010_1110: military 2, beacon 1, fuel 1, hardsurface 1, rwydir bit 1;
-            // second byte 0b1100_1101: rwydir bits 01 -> 0b011, supgerman 1, prefrwy 1, type 1.
+            // second byte 0b1100_1101: rwydir bits 01 -> 0b011, supgerman 1, prefrwy 1, type 3.
             AFLAGS f = CDeserialize.AirportFlags(Stream(0xAE, 0xCD, 0, 0));
             Assert.Equal(2, f.military);
             Assert.Equal(1, f.beacon);
@@ -60,7 +60,9 @@ namespace ALRITRA.Tests
             Assert.Equal(3, f.rwydir);
             Assert.Equal(1, f.supgerman);
             Assert.Equal(1, f.prefrwy);
-            Assert.Equal(1, f.type);
+            Assert.Equal(3, f.type);
+            // 0b0100_0000: type 1
+            Assert.Equal(1, CDeserialize.AirportFlags(Stream(0, 0x40, 0, 0)).type);
         }
 
         [Fact]

@@ -342,6 +342,19 @@ namespace ALRITRA.Tests
         }
 
         [Fact]
+        public void SeveralFlightsOpenInAShortWindow()
+        {
+            using (var p = new FlightProgram())
+            {
+                p.Mf.Height = 200;
+                foreach (string name in new[] { "a.igc", "b.igc", "c.igc", "d.igc" })
+                    p.Logs.OpenLogFile(p.Igc(name));
+                Assert.Equal(4, p.Grid.Rows.Count);
+                Assert.False(p.Mf.window3D.splitContainer1.Panel2Collapsed);
+            }
+        }
+
+        [Fact]
         public void LogReadsFixesTakeoffCirclingAndWind()
         {
             using (var p = new FlightProgram())

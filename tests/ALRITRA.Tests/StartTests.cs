@@ -157,6 +157,20 @@ namespace ALRITRA.Tests
         }
 
         [Fact]
+        public void SettingsAreSavedWhenTheLayoutCannotBe()
+        {
+            using (var p = new Start())
+            {
+                p.Run();
+                // the layout file cannot be written: a folder stands in its place
+                Directory.CreateDirectory(Path.Combine(p.Dir, "Config", "DockPanelVFR.config"));
+                p.Close();
+                Assert.True(File.Exists(Path.Combine(p.Dir, "Config", "Settings_General.xml")));
+                Assert.True(File.Exists(Path.Combine(p.Dir, "Config", "Settings_Tasks.xml")));
+            }
+        }
+
+        [Fact]
         public void MapSourceListsShippedImageryAndTurnsTheChosenOneOnAlone()
         {
             using (var p = new Start())
