@@ -77,7 +77,7 @@ namespace ALRITRA
 			this.posLastDisplayed = log._log[ixLog].Pos;
 			this.glider = new MeshObject("Plane", sModel, this.worldWindow.CurrentWorld, this.worldWindow.DrawArgs, Form1.wpConfig.Glider.Scale);
 			this.glider.SetOffset(180.0f, 0, 180.0f);
-			this.glider.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, (short)log._log[1].GPSAltitude, (float)0, (float)0, 0, false);
+			this.glider.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, (short)log._log[ixLog].GPSAltitude, (float)0, (float)0, 0, false);
 
 			// Camera starts 15000 above the first moving fix's altitude.
 			this.worldWindow.DrawArgs.WorldCamera.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, 0, (double)log._log[ixLog].GPSAltitude + 15000, 35, 0);
@@ -152,7 +152,7 @@ namespace ALRITRA
             fixDifference.Pos.Lat = fixEnd.Pos.Lat - fixStart.Pos.Lat;
             fixDifference.Pos.Lon = fixEnd.Pos.Lon - fixStart.Pos.Lon;
             fixDifference.pitch = fixEnd.pitch - fixStart.pitch;
-            fixDifference.roll = (short)(fixEnd.roll - fixStart.roll);
+            fixDifference.roll = fixEnd.roll - fixStart.roll;
             // Course delta goes through Tools.Wrap so the interpolation can turn across north
             // instead of the plain difference.
             fixDifference.Course = (short)Tools.Wrap(fixStart.Course, fixEnd.Course);
@@ -215,7 +215,7 @@ namespace ALRITRA
                     ticksLastPair = NewPair(currentTick - ticksLastPair);
                     // The returned value is the rewound timeStart, so the fraction already
                     // reflects time skipped into the new pair.
-                    fPercentOfFullPair = (currentTick - ticksLastPair) / (durationThisPair * Log.AnimationSpeed);
+                    fPercentOfFullPair = (float)(currentTick - ticksLastPair) / durationThisPair;
                 }
 			}
 			else
@@ -286,7 +286,7 @@ namespace ALRITRA
 						break;
 					ixLog++;
 				}
-                this.worldWindow.GotoLatLonAltitude(this.log._log[1].Pos.dLat, this.log._log[1].Pos.dLon, (double)(WorldWind.World.Settings.VerticalExaggeration * this.log._log[1].Altitude + 10000));
+                this.worldWindow.GotoLatLonAltitude(this.log._log[ixLog].Pos.dLat, this.log._log[ixLog].Pos.dLon, (double)(WorldWind.World.Settings.VerticalExaggeration * this.log._log[ixLog].Altitude + 10000));
             }
             // Resets the pair clock so the time spent paused or stopped is not counted as elapsed
             // animation.

@@ -214,23 +214,26 @@ namespace ALRITRA
             // First guess
             ixSoaringStop = _log.Length - 1;
 
-            // With engine data, the longest gap between engine runs is taken as the soaring
+            // With engine data, the longest stretch without the engine is taken as the soaring
             // period, overriding the heading-based release found above.
             int iBiggestDistance = 0;
             if (lEngineSegment.Count > 0)
             {
                 // If first segment doesn't begin the log it means that
-                // log has two segments at least
+                // log has two segments at least; the stretch before it is the first candidate
                 if (lEngineSegment[0].ixStart > ixTakeoff)
+                {
                     ixSoaringStop = lEngineSegment[0].ixStart;
+                    iBiggestDistance = ixSoaringStop - ixReleaseFromTow;
+                }
 
                 // Now calculate the distance between engine stats
-                for (int t = 1; t < lEngineSegment.Count; t++)
+                for (int t = 0; t < lEngineSegment.Count; t++)
                 {
                     // Gap in fixes between the end of one engine run and the start of the next;
-                    // ties keep the earlier gap.
-                    int iDistance = lEngineSegment[t].ixStart - lEngineSegment[t - 1].ixEnd;
-                    if (iDistance > iBiggestDistance)
+                    // ties keep the earlier gap. The first run has no run before it.
+                    int iDistance = t > 0 ? lEngineSegment[t].ixStart - lEngineSegment[t - 1].ixEnd : 0;
+                    if (t > 0 && iDistance > iBiggestDistance)
                     {
                         ixReleaseFromTow = lEngineSegment[t - 1].ixEnd;
                         ixSoaringStop = lEngineSegment[t].ixStart;
@@ -263,16 +266,12 @@ namespace ALRITRA
         private bool ReadLogHDR(StreamReader sr)
         {
             string sLogText;
-            while ((sLogText = sr.ReadLine()) != null)
+            // A 'B' line ends the header; reading stops before it, so ReadLogIGC takes it as the
+            // first fix.
+            while (sr.Peek() != 'B' && (sLogText = sr.ReadLine()) != null)
             {
                 if (sLogText.Length == 0)
                     continue;
-                // A 'B' line ends the header; that line is consumed here and is not parsed as a
-                // fix.
-                if (sLogText[0] == 'B')
-                {
-                    break; // header reading is finished...
-                }
                 if (sLogText.StartsWith("AWIN"))
                 {
                     // This might the a ZentaNix file
@@ -280,14 +279,17 @@ namespace ALRITRA
                 }
                 else if (sLogText.StartsWith("HFDTE"))
                 {
-                    if (sLogText.Length > 10)
+                    // HFDTE holds DDMMYY from character 5, or after the colon in the longer
+                    // form HFDTEDATE:DDMMYY,NN; the digits are taken without validation, so a
+                    // malformed date makes DateTime throw.
+                    int iDate = sLogText.IndexOf(':') + 1;
+                    if (iDate == 0)
+                        iDate = 5;
+                    if (sLogText.Length > iDate + 5)
                     {
-
-                        // HFDTE holds DDMMYY from character 5; the digits are taken without
-                        // validation, so a malformed date makes DateTime throw.
-                        int DD = 10 * (sLogText[5] - '0') + sLogText[6] - '0';
-                        int MM = 10 * (sLogText[7] - '0') + sLogText[8] - '0';
-                        int YY = 10 * (sLogText[9] - '0') + sLogText[10] - '0';
+                        int DD = 10 * (sLogText[iDate] - '0') + sLogText[iDate + 1] - '0';
+                        int MM = 10 * (sLogText[iDate + 2] - '0') + sLogText[iDate + 3] - '0';
+                        int YY = 10 * (sLogText[iDate + 4] - '0') + sLogText[iDate + 5] - '0';
                         // Two-digit years above 85 are read as 19xx, others as 20xx: 86 gives
                         // 1986, 24 gives 2024.
                         if (YY > 85)
@@ -449,12 +451,10 @@ namespace ALRITRA
 
                         // Find log's max/min altitudes 
                         short nAltitude = gpsThis.GPSAltitude;
-                        // Because of the else-if, a fix that sets a new maximum is not tested for
-                        // a new minimum; the starting values -1000 and 10000 assume altitudes
-                        // inside that range.
+                        // The starting values -1000 and 10000 assume altitudes inside that range.
                         if (nAltitude > maxAltitude)
                             maxAltitude = nAltitude;
-                        else if (nAltitude < minAltitude)
+                        if (nAltitude < minAltitude)
                             minAltitude = nAltitude;
                     }
                 }
@@ -826,8 +826,8 @@ namespace ALRITRA
             {
                 // Default fix rate is 1 fix/s
                 FixRate = 1;
-                // Header and fixes share one reader: ReadLogHDR consumes the first B record, so
-                // the first fix of the file is not added to the log.
+                // Header and fixes share one reader: ReadLogHDR stops before the first B record,
+                // which ReadLogIGC then reads as the first fix.
                 if (ReadLogHDR(sr))
                 {
                     // Both reader flags come from the header pass and must be set before fixes are
@@ -1193,8 +1193,7 @@ namespace ALRITRA
                     // 2 is replaced by the distance to waypoint 4.
                     if (optimizedTask.taskType != CTask.TaskTypes.TriangleStartOnLeg)
                     {
-                        // Other tasks divide by 1000, treating legDistance as metres; the triangle
-                        // branch uses the km value unchanged.
+                        // legDistance is in metres; points are per km.
                         points = length * GetLegWeight(i) / 1000f;
                     }
                     else
@@ -1205,9 +1204,9 @@ namespace ALRITRA
                             if (i == 2)
                             {
                                 // Recalculate last leg (b)
-                                length = Tools.ArcDistanceKm(wpt.Position, optimizedTask.waypoints[4].Position);
+                                length = Tools.Distance(wpt.Position, optimizedTask.waypoints[4].Position);
                             }
-                            points = length * GetLegWeight(i - 2);
+                            points = length * GetLegWeight(i - 2) / 1000f;
                         }
                         else
                         {

@@ -207,6 +207,7 @@ namespace ALRITRA
             catch (Exception E)
             {
                 Program.mf.Status(String.Format("Reading of {0} failed. {1}", FileName, E.Message));
+                lOG.log.Dispose();
                 flightGridView.Rows.Remove(lOG.logRow);
                 return;
             }

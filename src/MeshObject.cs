@@ -210,10 +210,12 @@ namespace ALRITRA
             _meshTextures[0] = null;
             // Texture names in the header are resolved against the mesh file's directory.
             _meshTextures[1] = TextureLoader.FromFile(_device, sb);
+            _meshMaterials[1] = whiteMaterial;
 			if (numberofmaterial==3) 
 			{
 				string sb2 = System.IO.Path.Combine(directory, _filetexture2);
 	            _meshTextures[2] = TextureLoader.FromFile(_device, sb2);
+	            _meshMaterials[2] = whiteMaterial;
 			}; 
 			record = r.ReadLine();							// lcenter lscale blockcenter
 			string[] values = record.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -311,7 +313,7 @@ namespace ALRITRA
 
 			record = r.ReadLine();							// numTxt
 			Convert.ToInt32(record);
-			for (i=0; i<_c3DPoints; i++)
+			for (i=0; i<_cFaces; i++)
 			{
 				record = r.ReadLine();
 				value = record.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -320,8 +322,7 @@ namespace ALRITRA
 				ivalue1 = Convert.ToInt32(value[1]);
 				ivalue2 = Convert.ToInt32(value[2]);
 				ivalue3 = Convert.ToInt32(value[3]);
-				// This loop runs _c3DPoints times yet indexes ddddata by i, so it needs at least
-				// as many faces as points, or it throws IndexOutOfRange.
+				// One texture face per face, in the order of the faces.
 				DDDFaceDescriptor face = ddddata[i];
 				int i1 = face.i1;
 				int i2 = face.i2;
@@ -383,9 +384,11 @@ namespace ALRITRA
 		{
 			// The header must be read first, since it sizes _meshMaterials and _meshTextures that
 			// ReadDataDDD fills.
-			StreamReader r1 = new StreamReader (_meshFilePath);
-			ReadHeaderDDD(r1);
-			ReadDataDDD(r1);
+			using (StreamReader r1 = new StreamReader (_meshFilePath))
+			{
+				ReadHeaderDDD(r1);
+				ReadDataDDD(r1);
+			}
 		}
 
 
@@ -400,8 +403,10 @@ namespace ALRITRA
                 MeshFlags.Managed,
                 _device,
                 out meshMaterials);
-            // With no materials in the file, _meshMaterials stays null and Render fails on its
-            // Length.
+            // A file with no materials gets one plain one, so its mesh is drawn white and
+            // untextured.
+            if (meshMaterials == null || meshMaterials.Length == 0)
+                meshMaterials = new ExtendedMaterial[1];
             if (meshMaterials != null && meshMaterials.Length > 0)
             {
                 // We need to extract the material properties and texture names
@@ -506,7 +511,7 @@ namespace ALRITRA
                 (_roll + _rolloffset));
 
             //translate object to horizontal
-            _device.Transform.World *= Matrix.RotationYawPitchRoll(-(float)(Math.PI / 2), 0, _roll + (float)(Math.PI / 2));
+            _device.Transform.World *= Matrix.RotationYawPitchRoll(-(float)(Math.PI / 2), 0, (float)(Math.PI / 2));
 
             //change elevation to altitiude
             _device.Transform.World *= Matrix.Translation(0, 0, (float)_layerRadius);
@@ -524,9 +529,8 @@ namespace ALRITRA
                 //apply material
                 _device.Material = _meshMaterials[i];
 
-                //apply texture to current material
-                if (_meshTextures[i] != null)
-                    _device.SetTexture(0, _meshTextures[i]);
+                //apply texture to current material, none for an untextured subset
+                _device.SetTexture(0, _meshTextures[i]);
 
                 //draw mesh subset
                 _mesh.DrawSubset(i);
@@ -542,10 +546,10 @@ namespace ALRITRA
             m = Matrix.Multiply(m,Matrix.RotationZ((float)MathEngine.DegreesToRadians(_lon)));
             // The wind arrow points along +X, so turning by -(direction + 90) degrees aims it;
             // windArrow is never drawn here.
-            m = Matrix.Multiply(m, Matrix.RotationZ((float)(((-windDirectionDegrees - 90) * Math.PI / 180))));
+            m = Matrix.Multiply(Matrix.RotationZ((float)(((-windDirectionDegrees - 90) * Math.PI / 180))), m);
 
             // translate arrow to glider position
-            _device.Transform.World = Matrix.Multiply(m, Matrix.Translation(0, 0, (float)_layerRadius));
+            _device.Transform.World = Matrix.Multiply(Matrix.Translation(0, 0, (float)_layerRadius), m);
 
 			if (Form1.wpConfig.Glider.DrawGroundTrace)
 			{
@@ -555,17 +559,19 @@ namespace ALRITRA
 				lineToGround[0].Y = 0;
 				lineToGround[0].Z = 0;
 
-				// The ground line runs from the origin of the current transform to the glider's
-				// Cartesian point.
-				lineToGround[1].X = v3XYZ.X;
-				lineToGround[1].Y = v3XYZ.Y;
-				lineToGround[1].Z = v3XYZ.Z;
+				// The ground line runs from the glider, the origin of the current transform,
+				// straight down to the ground.
+				lineToGround[1].X = 0;
+				lineToGround[1].Y = 0;
+				lineToGround[1].Z = (float)(_parentWorld.EquatorialRadius - _layerRadius);
 
-				_device.DrawUserPrimitives(PrimitiveType.LineList, 2, lineToGround);
+				_device.DrawUserPrimitives(PrimitiveType.LineList, 1, lineToGround);
+				line.Dispose();
 			};
 
             // Restore the settings as set by WorldWind
 			drawArgs.device.TextureState[0].ColorOperation = cOp;
+            _device.Transform.World = currentWorldTransform;
             v3screenPos = drawArgs.WorldCamera.Project(v3XYZ);
 
             // A 30x30 pixel box centred on the projected glider is exposed for hit testing on
@@ -586,6 +592,8 @@ namespace ALRITRA
 
         public override void Dispose()
         {
+            if (_mesh != null)
+                _mesh.Dispose();
         }
 
 		#endregion

@@ -111,10 +111,10 @@ namespace ALRITRA
 
 			// feet
 			segment = (int)(Altitude * 3.2808 / 1000.0); //meters to thousands of feet
-			// Only the upper bound is clamped here, so a negative altitude that truncates below
-			// zero would index out of range.
 			if (segment >= MEMORY_SEGMENTS)
 				segment = MEMORY_SEGMENTS - 1;
+			else if (segment < 0)
+				segment = 0;
 			this.MemoryFeet[segment].Magnitude = Magnitude;
 			this.MemoryFeet[segment].Direction = Direction;
 			this.MemoryFeet[segment].Seconds += seconds;

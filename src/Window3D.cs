@@ -964,7 +964,7 @@ namespace ALRITRA
 
 		internal void ContextMenuNone()
 		{
-			this.ContextMenu = null;
+			this.ContextMenuStrip = null;
 		}
 
 		private void addWaypointHereMenuItem_Click(object sender, EventArgs e)

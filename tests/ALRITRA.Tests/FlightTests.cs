@@ -50,11 +50,12 @@ namespace ALRITRA.Tests
             return path;
         }
 
-        // x east and y north in metres from 46N 14E
+        // x east and y north in metres from 46N 14E; an altitude below 0 as IGC writes it, a
+        // minus and four digits
         static void B(StringBuilder sb, int t, double x, double y, double alt)
         {
             double lat = 46 + y / 111195, lon = 14 + x / (111195 * Math.Cos(46 * Math.PI / 180));
-            sb.AppendFormat("B{0:D2}{1:D2}{2:D2}{3:D2}{4:D5}N{5:D3}{6:D5}EA{7:D5}{7:D5}\r\n", t / 3600, t / 60 % 60, t % 60,
+            sb.AppendFormat("B{0:D2}{1:D2}{2:D2}{3:D2}{4:D5}N{5:D3}{6:D5}EA{7:00000;-0000}{7:00000;-0000}\r\n", t / 3600, t / 60 % 60, t % 60,
                 (int)lat, (int)Math.Round((lat - (int)lat) * 60000), (int)lon, (int)Math.Round((lon - (int)lon) * 60000), (int)alt);
         }
     }
@@ -275,6 +276,18 @@ namespace ALRITRA.Tests
                 p.Frames(10000, () => "-284m".Equals(row[8].Value));
                 Assert.Equal(new object[] { "Straight", "0:04:44", "-284m", "30.4" },
                     new[] { row[6].Value, row[7].Value, row[8].Value, row[12].Value?.ToString() });
+
+                // back on the tow, 400 ms a pair: the frame that passes into the next pair shows
+                // the glider part way along it
+                p.Click("toolStripPause");
+                speed.DropDownItems["animationSpeed10"].PerformClick();
+                p.Click("toolStripBack");
+                p.Click("toolStripPlay");
+                System.Threading.Thread.Sleep(600);
+                p.Frames(20);
+                Interpolator inter = p.Logs.openLogs[0].log.Inter;
+                float lat = p.Mf.window3D.worldWindow.DrawArgs.WorldCamera.PositionGliderLatLon.X;
+                Assert.True(lat > (float)inter.fixStart.Pos.dLat && lat < (float)inter.fixEnd.Pos.dLat);
             }
         }
 
@@ -342,6 +355,38 @@ namespace ALRITRA.Tests
         }
 
         [Fact]
+        public void GliderModelsLoadAndDraw()
+        {
+            using (var p = new FlightProgram())
+            {
+                WorldWindow ww = p.Mf.window3D.worldWindow;
+                // a .x model without materials, and a .ddd model of a square in two faces, one
+                // coloured and one textured
+                string x = Path.Combine(p.Dir, "plain.x");
+                File.WriteAllText(x, "xof 0303txt 0032\r\nMesh Plain {\r\n 3;\r\n -1.0;0.0;0.0;,\r\n 1.0;0.0;0.0;,\r\n 0.0;0.0;2.0;;\r\n 1;\r\n 3;0,1,2;;\r\n}\r\n");
+                using (var bmp = new Bitmap(8, 8))
+                {
+                    bmp.Save(Path.Combine(p.Dir, "wing.png"));
+                    bmp.Save(Path.Combine(p.Dir, "body.png"));
+                }
+                string ddd = Path.Combine(p.Dir, "square.ddd");
+                File.WriteAllText(ddd, "Test\r\n1\r\n256\r\nwing.png\r\nbody.png\r\n0 1\r\n4\r\n0 0 0\r\n1 0 0\r\n1 1 0\r\n0 1 0\r\n2\r\n" +
+                    "3 0 1 2 0 0 1 255 0 0 0\r\n3 0 2 3 2 0 1 0 0 0 0\r\n3\r\n0 0\r\n256 0\r\n256 256\r\n2\r\n3 0 1 2\r\n3 0 2 1\r\n");
+                foreach (string model in new[] { x, ddd })
+                {
+                    var glider = new MeshObject("Plane", model, ww.CurrentWorld, ww.DrawArgs, 1);
+                    ww.CurrentWorld.RenderableObjects.Add(glider);
+                    p.Frames(20);
+                    // the last subset drawn, plain or textured, is lit white, not black
+                    Assert.Equal(Color.White.ToArgb(), ww.DrawArgs.device.Material.Diffuse.ToArgb());
+                    // and the globe's transform is as it was, for the flight's track drawn next
+                    Assert.Equal(Matrix.Identity, ww.DrawArgs.device.Transform.World);
+                    ww.CurrentWorld.RenderableObjects.Remove(glider);
+                }
+            }
+        }
+
+        [Fact]
         public void LogReadsFixesTakeoffCirclingAndWind()
         {
             using (var p = new FlightProgram())
@@ -369,6 +414,12 @@ namespace ALRITRA.Tests
                 GPSFIX end = log[log.Length - 1];
                 Assert.InRange(end.WindFrom, 260, 280);
                 Assert.InRange(end.WindSpeedKmh, 3, 18);
+
+                // circles 400 m below sea level
+                p.Logs.OpenLogFile(Tests.Igc.Write(p.Dir, "low.igc", null, (20, 0, 0, 0), (60, 0, -15, 30), (240, 36, 0, 25)));
+                Log low = p.Logs.openLogs[1].log;
+                Assert.Equal(-400, low[low.Length - 1].GPSAltitude);
+                Assert.InRange(low[low.Length - 1].WindFrom, 260, 280);
             }
         }
 
@@ -399,6 +450,19 @@ namespace ALRITRA.Tests
                 Assert.Equal(1, log._log.Count(f => f.fPilotEvent == 1));
                 Assert.Equal(36018, log[log.ixReleaseFromTow].TimeStamp);
                 Assert.Equal(36038, log[log.ixSoaringStop].TimeStamp);
+
+                // the longer date line of newer recorders, and a self-launch: one engine run, the
+                // soaring all after it
+                sb = new StringBuilder("AXXX001\r\nHFDTEDATE:150724,01\r\nI013638ENL\r\n");
+                for (int i = 0; i < 30; i++)
+                    sb.AppendFormat("B1000{0:D2}46{1:D5}N01400000EA0050000500{2}\r\n", i * 2, i * 30, i < 10 ? "900" : "020");
+                igc = Path.Combine(p.Dir, "s.igc");
+                File.WriteAllText(igc, sb.ToString());
+                p.Logs.OpenLogFile(igc);
+                log = p.Logs.openLogs[1].log;
+                Assert.Equal(new DateTime(2024, 7, 15), log._hdr.Date);
+                Assert.Equal(36020, log[log.ixReleaseFromTow].TimeStamp);
+                Assert.Equal(36058, log[log.ixSoaringStop].TimeStamp);
             }
         }
     }
