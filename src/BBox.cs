@@ -29,8 +29,8 @@ namespace ALRITRA
 
 		public void SetMax()
 		{
-			north = -32400000;
-			south = 32400000;
+			north = 32400000;
+			south = -32400000;
 			west = -64800000;
 			east = 64800000;
 		}

@@ -56,8 +56,8 @@ namespace ALRITRA
 			get { return Latitude; }
 			set
 			{
-				System.Diagnostics.Trace.Assert(Latitude <= MAX_LAT);
-				System.Diagnostics.Trace.Assert(Latitude >= -MAX_LAT);
+				System.Diagnostics.Trace.Assert(value <= MAX_LAT);
+				System.Diagnostics.Trace.Assert(value >= -MAX_LAT);
 				Latitude = value; _dLat = Latitude / 360000.0;
 			}
 		}
@@ -191,6 +191,7 @@ namespace ALRITRA
 
 			Latitude = 360000 * DEG + 6000 * MIN + (SEC * 100);
 			if (!N) Latitude = -Latitude;
+			DoubleFromInt();
 		}
 
 		internal void FromOLCLon(string p)

@@ -688,7 +688,7 @@ typeof(UITypeEditor))]
                 // height is placed 30 m above the equatorial radius plus exaggerated elevation and
                 // AGL. For example, 1000 ft with 500 ft AGL and exaggeration 1 gives about radius
                 // + 487 m.
-                alt = AvDb.currentWorld.EquatorialRadius + 30 + World.Settings.VerticalExaggeration * (p0.elevation * 0.30480370641307 + localAGL);
+                alt = AvDb.currentWorld.EquatorialRadius + 30 + World.Settings.VerticalExaggeration * (p0.elevation + localAGL) * 0.30480370641307;
                 int steps = 1;
 
                 if (i == 0)
@@ -718,7 +718,7 @@ typeof(UITypeEditor))]
 
                     crsRad = p1.CourseTrueRadians;
 
-                    double alt1 = AvDb.currentWorld.EquatorialRadius + 30 + World.Settings.VerticalExaggeration * (p1.elevation * 0.30480370641307 + localAGL);
+                    double alt1 = AvDb.currentWorld.EquatorialRadius + 30 + World.Settings.VerticalExaggeration * (p1.elevation + localAGL) * 0.30480370641307;
                     finishAlt = alt1 - alt;
 
                 }
@@ -936,7 +936,7 @@ typeof(UITypeEditor))]
                 for (int ixWp = 0; ixWp < this.waypoints.Count; ixWp++)
                 {
                     CTaskWpt wp = this.waypoints[ixWp];
-                    double alt = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (wp.elevation * 0.30480370641307 + localAGL);
+                    double alt = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (wp.elevation + localAGL) * 0.30480370641307;
 
                     if (ixWp == 0)
                         startAlt = alt;
@@ -972,7 +972,7 @@ typeof(UITypeEditor))]
                 {
                     CTaskWpt wp = this.waypoints[ixWp];
                     double deltaAlt = 0.0;
-                    double alt = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (wp.elevation * 0.30480370641307 + localAGL);
+                    double alt = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (wp.elevation + localAGL) * 0.30480370641307;
 
                     if (ixWp == 0)
                         startAlt = alt;
@@ -1006,7 +1006,7 @@ typeof(UITypeEditor))]
                             stepCrs = (int)(acrs.Degrees / diffx);
                         crs = nextPoint.CourseTrueRadians;
 
-                        double alt1 = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (nextPoint.elevation * 0.30480370641307 + localAGL);
+                        double alt1 = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (nextPoint.elevation + localAGL) * 0.30480370641307;
                         deltaAlt = alt1 - alt;
                     }
                     else
@@ -1175,9 +1175,9 @@ typeof(UITypeEditor))]
         {
             foreach (CTaskWpt p in waypoints)
             {
-                // The cached 3D position combines TaskAGL with the elevation converted from feet.
+                // The cached 3D position is at TaskAGL above the elevation, both in feet.
                 p.positionV3 = 
-                    MathEngine.SphericalToCartesian(p.Position.dLat, p.Position.dLon, Elevation.ElevationFtToAltitude(TaskAGL + p.elevation * 0.30480370641307));
+                    MathEngine.SphericalToCartesian(p.Position.dLat, p.Position.dLon, Elevation.ElevationFtToAltitude(TaskAGL + p.elevation));
             }
         }
 

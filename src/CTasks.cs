@@ -285,9 +285,8 @@ namespace ALRITRA
         public void SerializeTasks(String FileName)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(CTasks));
-            TextWriter writer = new StreamWriter(FileName);
-            serializer.Serialize(writer, this);
-            writer.Close();
+            using (TextWriter writer = new StreamWriter(FileName))
+                serializer.Serialize(writer, this);
         }
 
 
@@ -504,7 +503,7 @@ namespace ALRITRA
             if (tasks.ixPointAndClickTask == -1) //no task selected at all
                 return;
 
-            bool fFAIAreaOn = false;
+            bool fFAIAreaOn = !tasks.fFAIAreaOff;
             List<CTaskWpt> waypoints = T.waypoints;
 
             if (waypoints.Count == 0)

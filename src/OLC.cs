@@ -577,9 +577,9 @@ namespace ALRITRA
                         "&{0}{1}bh={2}&{0}{1}bg={3:00}&{0}{1}bm={4:00}&{0}{1}bmd={5:000}&{0}{1}lh={6}&{0}{1}lg={7:000}&{0}{1}lm={8:00}&{0}{1}lmd={9:000}",
                         optimizedFor_prefix, i,
                         wpt.Position.Lat > 0 ? "N" : "S", diff_part1,
-                        (int)Math.Floor(diff_part2), (int)Math.Round((diff_part2 - Math.Floor(diff_part2)) * 1000d, 0),
+                        (int)Math.Floor(diff_part2), Math.Abs(wpt.Position.Lat) % 6000 / 6,
                         wpt.Position.Lon < 0 ? "W" : "E", diff_part1_long2,
-                        (int)Math.Floor(diff_part2_long2), (int)Math.Round((diff_part2_long2 - Math.Floor(diff_part2_long2)) * 1000d, 0));
+                        (int)Math.Floor(diff_part2_long2), Math.Abs(wpt.Position.Lon) % 6000 / 6);
 
                     url += defineWaypoint;
                 }
@@ -767,6 +767,8 @@ namespace ALRITRA
             }
             catch (Exception)
             {
+                // Passed on, so RunWorkerCompleted gets it in e.Error.
+                throw;
             }
         }
 
@@ -780,6 +782,11 @@ namespace ALRITRA
             if (e.Cancelled)
             {
                 Program.mf.Status("Optimization cancelled.");
+                return;
+            }
+            if (e.Error != null)
+            {
+                Program.mf.Status("OLC Optimization failed: " + e.Error.Message);
                 return;
             }
 

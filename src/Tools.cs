@@ -13,15 +13,14 @@ namespace ALRITRA
     {
         /// <summary>
         /// Flat-earth approximation that is only good over short ranges. dLat is scaled straight to
-        /// metres, and dLon is shrunk by a cosine. The cosine is taken of the latitude difference,
-        /// not of the latitude itself.
+        /// metres, and dLon is shrunk by the cosine of the mean latitude.
         /// </summary>
         public static float ShortDistance(COORDINATE C1, COORDINATE C2)
         {
             float dLat = (float)((C2.dLat - C1.dLat) * (Math.PI / 180.0));
             float dLon = (float)((C2.dLon - C1.dLon) * (Math.PI / 180.0));
             float X = dLat;
-            float Y = (float)Math.Cos(dLat) * dLon;
+            float Y = (float)Math.Cos((C1.rLat + C2.rLat) / 2) * dLon;
 
             float lenRad = (float)Math.Sqrt(X * X + Y * Y);
             return (float)(lenRad * Const.R2M);
@@ -32,7 +31,7 @@ namespace ALRITRA
             float dLat = (float)((C2.dLat - C1.dLat) * (Math.PI / 180.0));
             float dLon = (float)((C2.dLon - C1.dLon) * (Math.PI / 180.0));
             float X = dLat;
-            float Y = (float)Math.Cos(dLat) * dLon;
+            float Y = (float)Math.Cos((C1.rLat + C2.rLat) / 2) * dLon;
 
             float lenRad = (float)Math.Sqrt(X * X + Y * Y);
             return (uint)(lenRad * Const.R2M);

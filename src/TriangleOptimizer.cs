@@ -106,9 +106,9 @@ namespace ALRITRA {
 			for (a = startP1; a <= stopP1; a += step)	{
 				if (firstRun)
 					triangleStart[1] = a + step - 1;
-				if (stopP1 > 0) {
+				if (stopP1 > triangleStart0) {
 					// Progress is the share of the first-point range already scanned.
-					triangleSize = (100*(a - triangleStart0)) / stopP1;
+					triangleSize = (100*(a - triangleStart0)) / (stopP1 - triangleStart0);
 					backgroundWorker.ReportProgress(triangleSize, "Optimizing FAI triangle...");
 				}
 				startP2 = triangleStart[1]; stopP2 = triangleStop[1];
@@ -162,7 +162,7 @@ namespace ALRITRA {
 		protected int CalcStepSize(int start, int stop) {
 			int stepsize = 1;
 			long numElements = stop - start + 1;
-			uint globalEval = uint.MaxValue, perTriangleEval;
+			ulong globalEval = ulong.MaxValue, perTriangleEval;
 			
 			for(uint current = 1; current < 100; current++) {
 				// Fewer than three points per stride cannot form a triangle, and larger strides

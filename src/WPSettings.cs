@@ -270,14 +270,15 @@ namespace ALRITRA
         public float RawpointsClassic { get { return rawpointsClassic; } set { rawpointsClassic = value; } }
         /// <summary>
         /// The result is raw points scaled by 100 and divided by the glider index. For example, 500
-        /// raw points with index 100 give "500.00", and 500 with index 110 give "454.55".
+        /// raw points with index 100 give "500.00", and 500 with index 110 give "454.55". With no
+        /// glider index (0) it is empty.
         /// </summary>
         [CategoryAttribute("Task OLC Classic"), XmlIgnore]
-        public string Points_Classic { get { return string.Format("{0:f2}", rawpointsClassic * 100 / gliderIndex); } }
+        public string Points_Classic { get { return gliderIndex == 0 ? "" : string.Format("{0:f2}", rawpointsClassic * 100 / gliderIndex); } }
         [Browsable(false), XmlIgnore]
         public float RawpointsFAI { get { return rawpointsFAI; } set { rawpointsFAI = value; } }
         [CategoryAttribute("Task OLC FAI"), XmlIgnore]
-        public string Points_FAI { get { return string.Format("{0:f2}", rawpointsFAI * 100 / gliderIndex); } }
+        public string Points_FAI { get { return gliderIndex == 0 ? "" : string.Format("{0:f2}", rawpointsFAI * 100 / gliderIndex); } }
         [CategoryAttribute("Task OLC FAI"), XmlIgnore]
         public string TimeDepartureFAI_UTC { get { return departureTimeFAI; } set { departureTimeFAI = value; } }
         [CategoryAttribute("Task OLC FAI"), XmlIgnore]

@@ -110,9 +110,23 @@ namespace ALRITRA.Tests
             // One degree of latitude on the 6378 km sphere is 111.3 km.
             Assert.InRange(Tools.Distance(a, north), 111300u, 111330u);
             Assert.InRange(Tools.ShortDistance(a, north), 111300f, 111330f);
+            // East-west the short forms shrink by the latitude's cosine, as the great circle does.
+            Assert.InRange(Tools.ShortDistance(a, east), Tools.Distance(a, east) - 100f, Tools.Distance(a, east) + 100f);
+            Assert.InRange(Tools.ShortDistanceUint(a, east), Tools.Distance(a, east) - 100, Tools.Distance(a, east) + 100);
             Assert.Equal(0.0, Tools.TrueCourse(a, north), 6);
             Assert.InRange(Tools.TrueCourse(a, east) * 180 / Math.PI, 89.0, 90.0);
             Assert.InRange(Tools.TrueCourse(east, a) * 180 / Math.PI, 270.0, 271.0);
+        }
+
+        [Fact]
+        public void FullWorldBoxHoldsEveryPoint()
+        {
+            BBox b = new BBox();
+            b.SetMax();
+            COORDINATE c = new COORDINATE(); c.dLat = 46.0; c.dLon = 14.0;
+            b.Update(c);
+            Assert.Equal(90f, b.dNorth);
+            Assert.Equal(-90f, b.dSouth);
         }
 
         [Fact]

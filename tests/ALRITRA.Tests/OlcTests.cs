@@ -133,7 +133,7 @@ namespace ALRITRA.Tests
 		[Fact]
 		public void OptimisesATriangleFlightIntoClassicAndFaiTasks()
 		{
-			SetupFiles();
+			File.WriteAllText(Path.Combine(_dir, "OLC_Glider_Index.xml"), Gliders);
 			OLC olc = Form1.browserOLC = new OLC();
 			Assert.True(olc.fSetupComplete);
 			// The task panel with its task list and the aviation database's world, which the 3D
@@ -166,6 +166,13 @@ namespace ALRITRA.Tests
 					SynchronizationContext.SetSynchronizationContext(saved);
 				}
 			};
+			// Without the airfields the search for the departure airfield throws: the run is
+			// reported as failed and gives no task.
+			compute(fixes);
+			Assert.StartsWith("OLC Optimization failed", ((StatusStrip)_mf.Controls.Find("statusStrip1", true)[0]).Items["toolStripStatusLabel1"].Text);
+			Assert.Equal(CTasks.TASKS_NR, Form1.browserTasks.tasks.task.Length);
+			SetupFiles();
+			olc.ReadOLCAirports(Path.Combine(_dir, "OLC_Airfields.xml"));
 			compute(fixes);
 
 			// Release is detected on the first fix after the turn at A (R). The Classic route runs
@@ -196,9 +203,11 @@ namespace ALRITRA.Tests
 		[Fact]
 		public void GliderIndexSkipsCommentsAndRestoresTheSavedGlider()
 		{
-			// Without the index the setup is not complete and nothing is optimised.
+			// Without the index the setup is not complete, nothing is optimised and no points are
+			// shown.
 			OLC olc = new OLC();
 			Assert.False(olc.fSetupComplete);
+			Assert.Equal("", Form1.wpConfig.OLCDeclaration.Points_Classic);
 
 			string file = Path.Combine(_dir, "gliders.xml");
 			File.WriteAllText(file, Gliders);
@@ -222,6 +231,16 @@ namespace ALRITRA.Tests
 			c.FromOLCLon("W0701030");
 			Assert.Equal(-(33 * 360000 + 45 * 6000 + 12 * 100), c.Lat);
 			Assert.Equal(-(70 * 360000 + 10 * 6000 + 30 * 100), c.Lon);
+			c.FromOLCLat("N460057");
+			Assert.Equal(46 + 57 / 3600.0, c.dLat, 9);
+		}
+
+		[Fact]
+		public void FaiStrideStaysCoarseOverALongSoaringRange()
+		{
+			// Over 13618 fixes the estimate for stride 1 passes 2^32; stride 48 is the cheapest.
+			MethodInfo calc = typeof(TriangleOptimizer).GetMethod("CalcStepSize", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.Equal(48, calc.Invoke(new OLC2006FAI(null), new object[] { 0, 13617 }));
 		}
 
 		[Fact]

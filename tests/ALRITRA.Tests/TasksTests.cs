@@ -171,6 +171,9 @@ namespace ALRITRA.Tests
 				Assert.Equal(ab, r1.waypoints[1].distanceTask);
 				Assert.Equal(s.Bravo.m_C, r1.waypoints[1].Position);
 				Assert.Equal(1200, r1.waypoints[1].elevation);
+				// Its point in 3D lies the task's 500 ft above the 1200 ft elevation.
+				Vector3 v = r1.waypoints[1].positionV3;
+				Assert.InRange(MathEngine.CartesianToSpherical(v.X, v.Y, v.Z).X - Elevation.ElevationFtToAltitude(1700), -2f, 2f);
 				Assert.Equal(1000u, r1.StartWidthMeters);
 				Assert.Equal(new[] { "Charlie" }, TasksStart.Names(s.Tasks.task[2]));
 			}
@@ -245,6 +248,31 @@ namespace ALRITRA.Tests
 				s.Tree.SelectedNode = t.node;
 				Assert.Same(t, s.Tasks.taskGrid.SelectedObject);
 				Assert.Equal(string.Format("{0:f1}km", t.waypoints[2].distanceTask / 1000F), t.Km);
+			}
+		}
+
+		[Fact]
+		public void FaiAreaOfTheLegBeingDrawnShowsOnceSwitchedOn()
+		{
+			using (TasksStart s = new TasksStart())
+			using (WorldWindow w = new WorldWindow())
+			{
+				w.Size = new Size(800, 600);
+				w.CurrentWorld = AvDb.currentWorld;
+				w.GotoLatLonAltitude(46.3, 14.5, 200000);
+				DrawArgs.LastMousePosition = new Point(400, 300);
+				s.Show();
+				s.Tree.SelectedNode = s.Tasks.task[0].node;
+				TasksStart.Click(s.Alpha);
+				TasksStart.Click(s.Charlie);
+				Assert.True(s.Tasks.fMouseDrawTaskLeg);
+
+				// The area is the one fill drawn without texture, which it leaves off.
+				s.Tasks.Render(w.DrawArgs);
+				Assert.Equal(Microsoft.DirectX.Direct3D.TextureOperation.Modulate, w.DrawArgs.device.TextureState[0].ColorOperation);
+				s.BT.FAIOn(true);
+				s.Tasks.Render(w.DrawArgs);
+				Assert.Equal(Microsoft.DirectX.Direct3D.TextureOperation.Disable, w.DrawArgs.device.TextureState[0].ColorOperation);
 			}
 		}
 
