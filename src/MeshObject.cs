@@ -594,6 +594,9 @@ namespace ALRITRA
         {
             if (_mesh != null)
                 _mesh.Dispose();
+            if (_meshTextures != null)
+                foreach (Texture t in _meshTextures)
+                    if (t != null) t.Dispose();
         }
 
 		#endregion

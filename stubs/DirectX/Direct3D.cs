@@ -205,7 +205,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	#region textures
 
-	public class Texture
+	public class Texture : IDisposable
 	{
 		int width;
 		int height;
@@ -220,6 +220,10 @@ namespace Microsoft.DirectX.Direct3D
 		public Surface GetSurfaceLevel(int level)
 		{
 			return new Surface(new SurfaceDescription { Width = Math.Max(1, width >> level), Height = Math.Max(1, height >> level) });
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 
