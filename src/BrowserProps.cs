@@ -199,6 +199,7 @@ namespace ALRITRA
 			this.treeSettings.Size = new System.Drawing.Size(288, 317);
 			this.treeSettings.TabIndex = 1;
 			this.treeSettings.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeSettings_AfterSelect);
+			this.treeSettings.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeSettings_NodeMouseClick);
 			this.headerStrip1.ForeColor = System.Drawing.Color.White;
 			this.headerStrip1.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
 			this.headerStrip1.HeaderText = "Settings";
@@ -472,6 +473,14 @@ namespace ALRITRA
 			// The grid always shows the Tag of the clicked node. A node with no Tag clears the
 			// grid.
 			propertyGrid.SelectedObject = treeNode.Tag;
+		}
+
+		private void treeSettings_NodeMouseClick(object sender, System.Windows.Forms.TreeNodeMouseClickEventArgs e) {
+			// A right click opens the node's menu without selecting it, and the menu items act on
+			// the selected node, so the clicked node is selected.
+			if (e.Button == MouseButtons.Right && e.Node.ContextMenuStrip != null) {
+				treeSettings.SelectedNode = e.Node;
+			}
 		}
 
 		delegate void AddTreeNodeDelegate(TreeNodeCollection tnc, TreeNode nodeNew);

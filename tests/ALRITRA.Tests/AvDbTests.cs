@@ -380,6 +380,18 @@ namespace ALRITRA.Tests
 		}
 
 		/// <summary>
+		/// A right click on a node, the button pressed and let go over it. (The node's menu it
+		/// opens is left out; the tests click the menu's items themselves.)
+		/// </summary>
+		internal void RightClick(TreeNode node)
+		{
+			node.EnsureVisible();
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0);
+			foreach (string on in new string[] { "OnMouseDown", "OnMouseUp" })
+				typeof(Control).GetMethod(on, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Tree, new object[] { e });
+		}
+
+		/// <summary>
 		/// Clicks a menu item whose handler opens the panel's file dialog, and once the dialog is
 		/// up types the file into its name box and presses Open. Any modal window still up after
 		/// that (a message box) is closed, so the test cannot hang.
@@ -538,7 +550,9 @@ namespace ALRITRA.Tests
 				Environment.SetEnvironmentVariable("PATH", s.Dir + ":" + path);
 				try
 				{
-					s.Tree.SelectedNode = s.Node("ufAirspace").Nodes[0];
+					// the menu of the file's node, right-clicked while another node is selected
+					s.Tree.SelectedNode = s.Node("Airports");
+					s.RightClick(s.Node("ufAirspace").Nodes[0]);
 					s.Click("viewSourceToolStripMenuItem");
 					for (int i = 0; i < 50 && !System.IO.File.Exists(notepad + ".args"); i++) System.Threading.Thread.Sleep(100);
 					System.Threading.Thread.Sleep(200);
@@ -549,6 +563,8 @@ namespace ALRITRA.Tests
 					Environment.SetEnvironmentVariable("PATH", path);
 				}
 
+				s.Tree.SelectedNode = s.Node("Airports");
+				s.RightClick(s.Node("ufAirspace").Nodes[0]);
 				s.Click("toolStripDelete");
 				Assert.Empty(Form1.wpConfig.UserSua);
 				Assert.Empty(s.Node("ufAirspace").Nodes);
