@@ -106,10 +106,13 @@ namespace ALRITRA
                 return;
             }
 
+            // A view reaching west of -180 is moved a turn east, so its columns run on past 359.
+            if (west < -180) { west += 360; east += 360; }
             int col = GetColumn(west);
             #region test
-            // Number of columns from the western column to the east edge, with a minimum of one.
-            int cols = (int)Math.Round(east - (col - 180));
+            // Number of columns from the western column to the east edge, counting a partly
+            // covered last column, with a minimum of one.
+            int cols = (int)Math.Ceiling(east - (col - 180));
             if (cols < 1) cols = 1;
             #endregion
 
@@ -126,7 +129,8 @@ namespace ALRITRA
 
                 for (int j = col; j < col + cols; j++)
                 {
-                    ArrayList al = dirSUA[j];
+                    // Wraps across the antimeridian, as in Add.
+                    ArrayList al = dirSUA[j % 360];
                     foreach (object O in al)
                     {
                         CSUA S = (CSUA)O;

@@ -449,6 +449,9 @@ namespace ALRITRA.Tests
 			using (AvDbStart s = new AvDbStart())
 			{
 				string db = s.Sample();
+				// an airspace just west of the antimeridian
+				Form1.wpConfig.UserSua.Add(s.File("fiji.txt", "AC C\r\nAN Taveuni\r\nAL GND\r\nAH FL95\r\n" +
+					"DP 16:50:00 S 179:50:00 E\r\nDP 16:50:00 S 179:55:00 E\r\nDP 17:00:00 S 179:55:00 E\r\nDP 17:00:00 S 179:50:00 E\r\n"));
 				s.Run(db);
 				s.Frame(46.5, 14.9, 200000);
 				Assert.Subset(new HashSet<string>(AvDbStart.Texts(s.Node("Airports"))),
@@ -456,6 +459,15 @@ namespace ALRITRA.Tests
 				Assert.Subset(new HashSet<string>(AvDbStart.Texts(AvDbStart.Child(s.Node("Airspace"), "Class C"))),
 					new HashSet<string> { "LJLJ CTR (LJLJCTR)", "LOWG CTR (LOWGCTR)" });
 				Assert.Contains(db, AvDbStart.Texts(s.Node("AvDb")));
+
+				// The view's east edge (15.34) lies a little way into the column of LOWG CTR; then a
+				// view east of the antimeridian.
+				foreach (double[] view in new double[][] { new double[] { 46.9, 14.6 }, new double[] { -16.9, -179.9 } })
+				{
+					System.Threading.Thread.Sleep(1600); // the lists are rebuilt at most every 1.5 s
+					s.Frame(view[0], view[1], 200000);
+					Assert.Contains(view[0] > 0 ? "LOWG CTR (LOWGCTR)" : "Taveuni (Taveuni)", AvDbStart.Texts(AvDbStart.Child(s.Node("Airspace"), "Class C")));
+				}
 			}
 		}
 
