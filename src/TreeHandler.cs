@@ -69,9 +69,9 @@ namespace ALRITRA
 			BinaryFormatter bf = new BinaryFormatter();
 			// A missing or unreadable task file leaves an empty table.
 			try {
-				FileStream fs = new FileStream(MyBinFile, FileMode.Open);
-				tasks = (Hashtable) bf.Deserialize(fs);
-				fs.Close();
+				using (FileStream fs = new FileStream(MyBinFile, FileMode.Open)) {
+					tasks = (Hashtable) bf.Deserialize(fs);
+				}
 			} catch {
 				tasks = new Hashtable();
 			}
@@ -233,8 +233,8 @@ namespace ALRITRA
 					} else {
 						drive = Fi.File.Substring(0, index);
 					}
-					// Matches on the drive letter only, against the drive nodes added above. A and
-					// B are never added.
+					// Matches on the drive letter only, against the drive nodes added above, where A
+					// and B are never added.
 					char letter = drive[0];
 					TreeNode na = null;
 					for (int j=0; j<tc.Count; j++) {
@@ -242,6 +242,11 @@ namespace ALRITRA
 						if (na.Text[0] == letter) {
 							break;
 						}
+					}
+					// A drive not present now, such as an unplugged one, gets a node of its own, named
+					// like "C:\".
+					if (na == null || na.Text[0] != letter) {
+						na = tc.Add(drive.Substring(0, 3));
 					}
 					TreeNodeCollection tc2 = na.Nodes;
 					TreeNode na2 = null;
@@ -320,6 +325,7 @@ namespace ALRITRA
 		{
 			if (_tUpdateDrive != null) {
 				_mf.Status("Refreshing a drive. Try again later.");
+				_tUpdate = null;
 				return;
 			}
 			System.IO.DriveInfo[] di = System.IO.DriveInfo.GetDrives();
@@ -362,7 +368,11 @@ namespace ALRITRA
 			if (_fExit) {
 				return;
 			}
-			RemoveDirectory(_updatedrive, xElmntFilesRoot);
+			// The document is changed under the lock of RefreshTreeControlData, which the UI's
+			// AddFileFromUI takes too.
+			lock(this) {
+				RemoveDirectory(_updatedrive, xElmntFilesRoot);
+			}
 			if (Directory.Exists(_updatedrive)) {
 				AddDirectory(_updatedrive, xDocFiles, xElmntFilesRoot);
 			} else {
@@ -374,7 +384,9 @@ namespace ALRITRA
 			}
 			RefreshTreeControlData();
 			_BP.RefreshTree(NType.NFile);
-			xDocFiles.Save(MyXmlFile);
+			lock(this) {
+				xDocFiles.Save(MyXmlFile);
+			}
 			_mf.Status(string.Format("Drive {0} updated.", _updatedrive));
 			_tUpdateDrive = null;
 		}
@@ -490,10 +502,12 @@ namespace ALRITRA
 		public void AddFileFromUI(string FullName)
 		{
 			// Removing first keeps a file added again from being listed twice.
-			RemoveFile(FullName, xElmntFilesRoot);
-			AddFile(FullName, xDocFiles, xElmntFilesRoot);
+			lock(this) {
+				RemoveFile(FullName, xElmntFilesRoot);
+				AddFile(FullName, xDocFiles, xElmntFilesRoot);
 
-			xDocFiles.Save(MyXmlFile);
+				xDocFiles.Save(MyXmlFile);
+			}
 			RefreshTreeControlData();
 			RefreshTreeControl(NType.NFile);
 		}
@@ -566,7 +580,9 @@ namespace ALRITRA
 							if (ext == ".igc") {
 								try {
 									// One unreadable log shows a message and the scan goes on.
-									AddFile(i.FullName, xDoc, root);
+									lock(this) {
+										AddFile(i.FullName, xDoc, root);
+									}
                                 } catch {
                                     MessageBox.Show(string.Format("Error analyzing file: {0}. \nPlease help us improve our program by emailing this file to: support@vendor.example.\nThank you.", i.FullName), i.FullName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 }

@@ -207,7 +207,7 @@ namespace ALRITRA.Tests
         public void FlightsPanelSortsKnownAndOpenedFiles()
         {
             string known = Path.Combine(Path.GetTempPath(), "old", "k.igc");
-            using (var p = new FlightProgram("<Files><File Pilot=\"Ann Berg\" Site=\"Hill\" Year=\"2023\" Month=\"08\" Day=\"02\">" + known + "</File></Files>"))
+            using (var p = new FlightProgram("<Files><File Pilot=\"Ann Berg\" Site=\"Hill\" Year=\"2023\" Month=\"08\" Day=\"02\">" + known + "</File><File>E:/Flights/e.igc</File></Files>"))
             {
                 string igc = p.Igc("a.igc");
                 p.Mf.browserPC.AddFileFromUI(igc);
@@ -225,6 +225,8 @@ namespace ALRITRA.Tests
 
                 string folder = igc.Substring(0, igc.IndexOf(Path.DirectorySeparatorChar, 3));
                 Assert.Contains("/ > " + folder + " > " + igc, pane("toolStripFiles"));
+                // a file on a drive not plugged in now
+                Assert.Contains("E:/ > E:/Flights > E:/Flights/e.igc", pane("toolStripFiles"));
                 Assert.Contains("Ann Berg > " + known, pane("toolStripPilots"));
                 Assert.Contains("John Smith > " + igc, pane("toolStripPilots"));
                 Assert.Contains("2024 > 07 > 15 > " + igc, pane("toolStripDates"));
@@ -235,6 +237,30 @@ namespace ALRITRA.Tests
                 Assert.NotEqual(IntPtr.Zero, tree.Handle);
                 tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Testfield").Nodes[0];
                 Assert.Equal(igc, p.Logs.openLogs.Single().fileName);
+            }
+        }
+
+        [Fact]
+        public void AllDrivesRefusedDuringADriveRefreshLeavesLaterRefreshesOpen()
+        {
+            using (var p = new FlightProgram())
+            {
+                TreeHandler th = (TreeHandler)typeof(BrowserPC).GetField("TH", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p.Mf.browserPC);
+                p.Igc("a.igc");
+                // Refresh All Drives while a folder's refresh runs, held here as while the panel
+                // shows a pane: it is refused.
+                lock (th)
+                {
+                    th.RefreshDrive(p.Dir);
+                    th.RefreshAll();
+                    var all = (System.Threading.Thread)typeof(TreeHandler).GetField("_tUpdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(th);
+                    if (all != null) all.Join();
+                }
+                Start.Pump(() => p.StatusText == "Drive " + p.Dir + " updated.");
+
+                string second = p.Igc("b.igc");
+                th.RefreshDrive(p.Dir);
+                Start.Pump(() => File.ReadAllText(Path.Combine(p.Dir, "list.xml")).Contains(second));
             }
         }
 
