@@ -380,6 +380,18 @@ namespace ALRITRA.Tests
 		}
 
 		/// <summary>
+		/// A right click on a node, the button pressed and let go over it. (The node's menu it
+		/// opens is left out; the tests click the menu's items themselves.)
+		/// </summary>
+		internal void RightClick(TreeNode node)
+		{
+			node.EnsureVisible();
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0);
+			foreach (string on in new string[] { "OnMouseDown", "OnMouseUp" })
+				typeof(Control).GetMethod(on, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Tree, new object[] { e });
+		}
+
+		/// <summary>
 		/// Clicks a menu item whose handler opens the panel's file dialog, and once the dialog is
 		/// up types the file into its name box and presses Open. Any modal window still up after
 		/// that (a message box) is closed, so the test cannot hang.
@@ -437,6 +449,9 @@ namespace ALRITRA.Tests
 			using (AvDbStart s = new AvDbStart())
 			{
 				string db = s.Sample();
+				// an airspace just west of the antimeridian
+				Form1.wpConfig.UserSua.Add(s.File("fiji.txt", "AC C\r\nAN Taveuni\r\nAL GND\r\nAH FL95\r\n" +
+					"DP 16:50:00 S 179:50:00 E\r\nDP 16:50:00 S 179:55:00 E\r\nDP 17:00:00 S 179:55:00 E\r\nDP 17:00:00 S 179:50:00 E\r\n"));
 				s.Run(db);
 				s.Frame(46.5, 14.9, 200000);
 				Assert.Subset(new HashSet<string>(AvDbStart.Texts(s.Node("Airports"))),
@@ -444,6 +459,15 @@ namespace ALRITRA.Tests
 				Assert.Subset(new HashSet<string>(AvDbStart.Texts(AvDbStart.Child(s.Node("Airspace"), "Class C"))),
 					new HashSet<string> { "LJLJ CTR (LJLJCTR)", "LOWG CTR (LOWGCTR)" });
 				Assert.Contains(db, AvDbStart.Texts(s.Node("AvDb")));
+
+				// The view's east edge (15.34) lies a little way into the column of LOWG CTR; then a
+				// view east of the antimeridian.
+				foreach (double[] view in new double[][] { new double[] { 46.9, 14.6 }, new double[] { -16.9, -179.9 } })
+				{
+					System.Threading.Thread.Sleep(1600); // the lists are rebuilt at most every 1.5 s
+					s.Frame(view[0], view[1], 200000);
+					Assert.Contains(view[0] > 0 ? "LOWG CTR (LOWGCTR)" : "Taveuni (Taveuni)", AvDbStart.Texts(AvDbStart.Child(s.Node("Airspace"), "Class C")));
+				}
 			}
 		}
 
@@ -538,7 +562,9 @@ namespace ALRITRA.Tests
 				Environment.SetEnvironmentVariable("PATH", s.Dir + ":" + path);
 				try
 				{
-					s.Tree.SelectedNode = s.Node("ufAirspace").Nodes[0];
+					// the menu of the file's node, right-clicked while another node is selected
+					s.Tree.SelectedNode = s.Node("Airports");
+					s.RightClick(s.Node("ufAirspace").Nodes[0]);
 					s.Click("viewSourceToolStripMenuItem");
 					for (int i = 0; i < 50 && !System.IO.File.Exists(notepad + ".args"); i++) System.Threading.Thread.Sleep(100);
 					System.Threading.Thread.Sleep(200);
@@ -549,6 +575,8 @@ namespace ALRITRA.Tests
 					Environment.SetEnvironmentVariable("PATH", path);
 				}
 
+				s.Tree.SelectedNode = s.Node("Airports");
+				s.RightClick(s.Node("ufAirspace").Nodes[0]);
 				s.Click("toolStripDelete");
 				Assert.Empty(Form1.wpConfig.UserSua);
 				Assert.Empty(s.Node("ufAirspace").Nodes);
