@@ -233,8 +233,8 @@ namespace ALRITRA
 					} else {
 						drive = Fi.File.Substring(0, index);
 					}
-					// Matches on the drive letter only, against the drive nodes added above, where A
-					// and B are never added.
+					// Matches on the drive letter only, against the drive nodes added above. A and
+					// B are never added.
 					char letter = drive[0];
 					TreeNode na = null;
 					for (int j=0; j<tc.Count; j++) {
