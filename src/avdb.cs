@@ -753,69 +753,73 @@ namespace ALRITRA
         {
             Stream S = File.OpenRead(FileName);
             BufferedStream BS = new BufferedStream(S);
-
-            // The first 512 bytes are a fixed-size header that is read and discarded, so the
-            // country table always begins at byte 512.
-            byte[] ver = new byte[512];
-            BS.Read(ver, 0, 512);
-
-            CCountry[] CL= DeserializeCountryArray(BS);
-
-            int iType = CDeserialize.Int(BS);
-            if (iType != CSerialize.TYPE_SUA_DIR)
+            try
             {
-                throw new Exception("Invalid Aviation Db file.");
-            }
+                // The first 512 bytes are a fixed-size header that is read and discarded, so the
+                // country table always begins at byte 512.
+                byte[] ver = new byte[512];
+                BS.Read(ver, 0, 512);
 
-            SuasFileDir = CDeserialize.IntArray(BS);
-            SuasFileDirLoaded = new byte[SuasFileDir.Length];
+                CCountry[] CL= DeserializeCountryArray(BS);
 
-            int iIxx = 0;
-            while (iIxx<SuasFileDirLoaded.Length)
-            {
-                SuasFileDirLoaded[iIxx++] = 0;
-            }
-
-            // Each country is read through its own file offset, so the order in the file does not
-            // matter. The merge order, however, fixes the global indexes.
-            foreach (CCountry C in CL)
-            {
-                CountryData CD = ReadCountryBinary(C, BS);
-
-                // SUAs
-                // now using  singleton pattern to add already loaded
-                if (CD.iSuas != null)
+                int iType = CDeserialize.Int(BS);
+                if (iType != CSerialize.TYPE_SUA_DIR)
                 {
-                    for (int ii = 0; ii < CD.iSuas.Length; ii++)
+                    throw new Exception("Invalid Aviation Db file.");
+                }
+
+                SuasFileDir = CDeserialize.IntArray(BS);
+                SuasFileDirLoaded = new byte[SuasFileDir.Length];
+
+                int iIxx = 0;
+                while (iIxx<SuasFileDirLoaded.Length)
+                {
+                    SuasFileDirLoaded[iIxx++] = 0;
+                }
+
+                // Each country is read through its own file offset, so the order in the file does not
+                // matter. The merge order, however, fixes the global indexes.
+                foreach (CCountry C in CL)
+                {
+                    CountryData CD = ReadCountryBinary(C, BS);
+
+                    // SUAs
+                    // now using  singleton pattern to add already loaded
+                    if (CD.iSuas != null)
                     {
-                        int iCurr = (int) CD.iSuas[ii];
-                        // An SUA pointer past the end of the directory is skipped; the rest of
-                        // the country and the file are still read.
-                        if (iCurr >= SuasFileDir.Length) continue; // this happens
-                        // Several countries can point at the same SUA. The loaded flag makes each
-                        // SUA get deserialized and added to SuaDir only once.
-                        if (SuasFileDirLoaded[iCurr] != 0) continue;
-
-                        long suaSeek = (long) SuasFileDir[iCurr];
-                        // Seeking away from the country data is fine here, because
-                        // ReadCountryBinary seeks to each country's absolute offset before reading
-                        // it.
-                        long pos = BS.Seek(suaSeek, SeekOrigin.Begin);
-                        if (pos != suaSeek)
+                        for (int ii = 0; ii < CD.iSuas.Length; ii++)
                         {
-                            throw new Exception(strInvalidFile);
+                            int iCurr = (int) CD.iSuas[ii];
+                            // An SUA pointer past the end of the directory is skipped; the rest of
+                            // the country and the file are still read.
+                            if (iCurr >= SuasFileDir.Length) continue; // this happens
+                            // Several countries can point at the same SUA. The loaded flag makes each
+                            // SUA get deserialized and added to SuaDir only once.
+                            if (SuasFileDirLoaded[iCurr] != 0) continue;
+
+                            long suaSeek = (long) SuasFileDir[iCurr];
+                            // Seeking away from the country data is fine here, because
+                            // ReadCountryBinary seeks to each country's absolute offset before reading
+                            // it.
+                            long pos = BS.Seek(suaSeek, SeekOrigin.Begin);
+                            if (pos != suaSeek)
+                            {
+                                throw new Exception(strInvalidFile);
+                            }
+                            CSUA sua = new CSUA();
+                            sua.Deserialize(BS);
+                            SuasFileDirLoaded[iCurr] = 1;
+                            SuaDir.Add(sua);
                         }
-                        CSUA sua = new CSUA();
-                        sua.Deserialize(BS);
-                        SuasFileDirLoaded[iCurr] = 1;
-                        SuaDir.Add(sua);
-                    }
-                } // if CD.iSuas
+                    } // if CD.iSuas
 
-                AddCountryData(CD);
+                    AddCountryData(CD);
+                }
             }
-
-            BS.Close();
+            finally
+            {
+                BS.Close();
+            }
 
             if (null == avdbFiles)
             {

@@ -791,6 +791,7 @@ namespace ALRITRA.Tests
 				BitConverter.GetBytes(99).CopyTo(b, country + 4);
 				System.IO.File.WriteAllBytes(file, b);
 				Assert.Equal("Corrupted Aviation Database file", Assert.Throws<Exception>(() => AvDb.ReadAv(file)).Message);
+				System.IO.File.Open(file, FileMode.Open, FileAccess.Write, FileShare.None).Close(); // the damaged file is closed, so setup can replace it
 
 				BitConverter.GetBytes(99).CopyTo(b, 512 + 4 + 2 * 52);
 				file = Path.Combine(s.Dir, "bad2.wa1");
