@@ -107,7 +107,7 @@ namespace ALRITRA
 
         /// <summary>
         /// Order matters: dp scores, then the simplified log, then its distance matrix, before the
-        /// optimizers read them. Any exception is swallowed, leaving a partial state.
+        /// optimizers read them. Any exception is passed on; the OLC run reports it as failed.
         /// </summary>
         public void PrepareForOLCOptimization()
         {
@@ -121,6 +121,7 @@ namespace ALRITRA
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
