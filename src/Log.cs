@@ -232,9 +232,9 @@ namespace ALRITRA
                 for (int t = 0; t < lEngineSegment.Count; t++)
                 {
                     // Gap in fixes between the end of one engine run and the start of the next;
-                    // ties keep the earlier gap. The first run has no run before it.
-                    int iDistance = t > 0 ? lEngineSegment[t].ixStart - lEngineSegment[t - 1].ixEnd : 0;
-                    if (t > 0 && iDistance > iBiggestDistance)
+                    // ties keep the earlier gap. The first run has no run before it, so no gap.
+                    int iDistance = t > 0 ? lEngineSegment[t].ixStart - lEngineSegment[t - 1].ixEnd : iBiggestDistance;
+                    if (iDistance > iBiggestDistance)
                     {
                         ixReleaseFromTow = lEngineSegment[t - 1].ixEnd;
                         ixSoaringStop = lEngineSegment[t].ixStart;
