@@ -770,10 +770,10 @@ namespace ALRITRA
 				Container dxContainer = new Container(false);
 				ContainerData diagSystemInfo = dxContainer.GetContainer("DxDiag_SystemInfo");
 				Container contDiagSystemInfo = diagSystemInfo.Container;
-				PropertyData input = contDiagSystemInfo.GetProperty("dwDirectXVersionMajor");
-				dxVersionMajor = (int)input.Data;
-				PropertyData input2 = contDiagSystemInfo.GetProperty("dwDirectXVersionMinor");
-				dxVersionMinor = (int)input2.Data;
+				PropertyData dxMajor = contDiagSystemInfo.GetProperty("dwDirectXVersionMajor");
+				dxVersionMajor = (int)dxMajor.Data;
+				PropertyData dxMinor = contDiagSystemInfo.GetProperty("dwDirectXVersionMinor");
+				dxVersionMinor = (int)dxMinor.Data;
 				PropertyData dxLetter = contDiagSystemInfo.GetProperty("szDirectXVersionLetter");
 				dxVersionLetter = (string)dxLetter.Data;
 				splashScreen.SetText(String.Format("Initializing...DirectX version {0}.{1}{2}", dxVersionMajor, dxVersionMinor, dxVersionLetter));
