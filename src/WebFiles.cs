@@ -38,15 +38,15 @@ namespace ALRITRA {
 			bool fDecompress= (Path.GetExtension(dstFile) == ".7z");
 			string tmpFileName = dstFile + (fDecompress ? "" : ".tmp");
 			_mf.Status(string.Format("Downloading {0} ", tmpFileName));
-			WebDownload a = new WebDownload(srcFile);
-			a.DownloadType = WorldWind.Net.DownloadType.Unspecified;
-			a.CompleteCallback = new DownloadCompleteHandler(DownloadComplete);
+			WebDownload wd = new WebDownload(srcFile);
+			wd.DownloadType = WorldWind.Net.DownloadType.Unspecified;
+			wd.CompleteCallback = new DownloadCompleteHandler(DownloadComplete);
 			// download the file synchronously (hopefully, very few)!	
-			a.DownloadFile(tmpFileName);
-			if(a.Exception != null)
+			wd.DownloadFile(tmpFileName);
+			if(wd.Exception != null)
 			{
 				string msg = String.Format(CultureInfo.CurrentCulture,
-					"Error downloading file {0}: {1}", a.Url, a.Exception.Message);
+					"Error downloading file {0}: {1}", wd.Url, wd.Exception.Message);
 				_mf.Status(msg);
 			}
 			else
@@ -194,9 +194,9 @@ namespace ALRITRA {
 				ReadAv(s);
 			}
 			// user files
-			foreach (var v in Form1.wpConfig.UserSua) {
-				_mf.Status(prefix + v);
-				AvDb.ReadOpenAirFile(v);
+			foreach (var suaFile in Form1.wpConfig.UserSua) {
+				_mf.Status(prefix + suaFile);
+				AvDb.ReadOpenAirFile(suaFile);
 			}
 			// final pass
 			AvDb.GenerateDatabase();
@@ -264,7 +264,7 @@ namespace ALRITRA {
 		{
             if (total == 0) total= 0xC800;
 			pos		%= (total + 1);
-			float	p= (float)pos / (float)total;
+			float	p= (float)pos / total;
 		}
 		 
 		private void DownloadComplete(WebDownload downloadInfo)
