@@ -594,10 +594,10 @@ namespace ALRITRA
 							// Upper-cased for the name check below only; the search goes on with
 							// the real name, since file names are case-sensitive on Linux.
 							string dirName = i.FullName.ToUpper();
-							char n = dirName[0];
+							char letter = dirName[0];
 							// On C: only, folders whose path contains WINDOWS or PROGRAM FILES are
 							// not searched.
-							if (n == 'C') {
+							if (letter == 'C') {
 								if ((dirName.LastIndexOf("WINDOWS")!=-1)||(dirName.LastIndexOf("PROGRAM FILES")!=-1)) {
 									// dont bother
 								} else {
