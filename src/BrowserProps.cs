@@ -550,9 +550,8 @@ namespace ALRITRA
 				if (nodes == null) {
 					return;
 				}
-				TreeNode t = nodes[0];
 				// The lock is taken on the parent TreeNode object itself.
-				lock (t) {
+				lock (nodes[0]) {
 					SelectTreeNodeInNode(nodes[0], o);
 				}
 			}
@@ -642,9 +641,8 @@ namespace ALRITRA
 				// The labels must match the SuaConfig property names. The colour and opacity are
 				// pushed to the renderer for the type index _ix.
 				if (e.ChangedItem.Label == "suaColor" || e.ChangedItem.Label == "Opacity") {
-					PropertyGrid grid = (PropertyGrid)s;
-					if (grid.SelectedObject is SuaConfig) {
-						SuaConfig conf = (SuaConfig)grid.SelectedObject;
+					if (pg.SelectedObject is SuaConfig) {
+						SuaConfig conf = (SuaConfig)pg.SelectedObject;
 						SuaDir.SetSuaColor((SUATYPE)conf._ix, conf.Opacity, conf.suaColor.ToArgb());
 					}
 				}
