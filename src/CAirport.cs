@@ -184,12 +184,12 @@ namespace ALRITRA
             get {
                 int n = m_Fuels.Length;
                 if (n == 0) return null;
-                int i = (int)m_Fuels[0];
+                int i = m_Fuels[0];
                 string ss = pFuelName[i];
                 for (int j = 1; j < 4; j++)
                 {
                     if (j >= n) break;
-                    i =(int)m_Fuels[j];
+                    i = m_Fuels[j];
                     ss += " " + pFuelName[i];
                 }
                 return ss;
@@ -229,7 +229,7 @@ namespace ALRITRA
             // Index past m_LastRunway returns null, so the unused Runway rows stay blank.
             if (i > m_LastRunway) return null;
             CRunway rw = AvDb.Runways[i];
-            string sfc = pRunwaySfc[(int)rw.m_Surface];
+            string sfc = pRunwaySfc[rw.m_Surface];
             string ss = null;
             // Width is shown only when the suplement flag is zero.
             if (m_Flags.suplement == 0)
@@ -412,7 +412,7 @@ namespace ALRITRA
                 string rem = AvDb.RemarkNames[i];
                 // The first character holds the remark type code and the rest is the text; codes
                 // below 5 are hidden.
-                int n = (int)rem[0];
+                int n = rem[0];
                 {
                     if (n < 5)
                         return null;

@@ -359,7 +359,7 @@ namespace ALRITRA
                             d = -0.05235988f;
                             for (int i = 0; i < cnt; i++)
                             {
-                                d += (float)(0.05235988f);
+                                d += 0.05235988f;
                                 COORDINATE p = Tools.PointOnRadialFrom(oaCenterPosition, (uint)DA_Radius, d);
                                 _coordsList.Add(p);
                             }

@@ -315,7 +315,7 @@ namespace ALRITRA
                 System.Drawing.Rectangle labelBounds = ft.MeasureString(null, Name, 0, System.Drawing.Color.White);
                 // Raises the label by half its height so that it is vertically centred on the
                 // icon.
-                pos.Y -= (float)(labelBounds.Height / 2);
+                pos.Y -= labelBounds.Height / 2;
                 int nx = (int)Math.Round(pos.X);
                 int ny = (int)Math.Round(pos.Y);
                 labelBounds.Offset(nx, ny);

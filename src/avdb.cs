@@ -662,7 +662,7 @@ namespace ALRITRA
                 CArray[iX].m_Country = CDeserialize.Str(2, inp);
                 CArray[iX].m_Province = CDeserialize.Str(2, inp);
                 CArray[iX].m_wProvince = (ushort)CDeserialize.Short(inp);
-                int iEnabled = (int)CDeserialize.Short(inp);
+                int iEnabled = CDeserialize.Short(inp);
                 // Any nonzero value counts as enabled.
                 CArray[iX].m_fEnabled = (iEnabled==0)?false:true;
             }
@@ -675,7 +675,7 @@ namespace ALRITRA
 
             // A seek that lands anywhere other than the requested offset means the file is shorter
             // than the table says, so it is treated as corrupt.
-            long pos = inp.Seek((long)CY.m_FileOffset, SeekOrigin.Begin);
+            long pos = inp.Seek(CY.m_FileOffset, SeekOrigin.Begin);
             if (pos != CY.m_FileOffset)
             {
                 throw new Exception(strInvalidFile);
@@ -789,7 +789,7 @@ namespace ALRITRA
                     {
                         for (int ii = 0; ii < CD.iSuas.Length; ii++)
                         {
-                            int iCurr = (int) CD.iSuas[ii];
+                            int iCurr = CD.iSuas[ii];
                             // An SUA pointer past the end of the directory is skipped; the rest of
                             // the country and the file are still read.
                             if (iCurr >= SuasFileDir.Length) continue; // this happens
@@ -797,7 +797,7 @@ namespace ALRITRA
                             // SUA get deserialized and added to SuaDir only once.
                             if (SuasFileDirLoaded[iCurr] != 0) continue;
 
-                            long suaSeek = (long) SuasFileDir[iCurr];
+                            long suaSeek = SuasFileDir[iCurr];
                             // Seeking away from the country data is fine here, because
                             // ReadCountryBinary seeks to each country's absolute offset before reading
                             // it.
@@ -989,7 +989,7 @@ namespace ALRITRA
                     PointEntry pe = new PointEntry();
                     pe.C = U.m_C;
                     pe.obj = U;
-                    pe.cartesianPoint = MathEngine.SphericalToCartesian(U.m_C.dLat, U.m_C.dLon, (double)U.altitude);
+                    pe.cartesianPoint = MathEngine.SphericalToCartesian(U.m_C.dLat, U.m_C.dLon, U.altitude);
                     Q.Add(pe);
                 }
             }
@@ -1008,7 +1008,7 @@ namespace ALRITRA
                     // Navaids are always placed on the ellipsoid radius, with no elevation.
                     float localAltitude = 0.0f; // can be airport height
                     float altitude = (float)(currentWorld.EquatorialRadius + World.Settings.VerticalExaggeration * localAltitude);
-                    pe.cartesianPoint = MathEngine.SphericalToCartesian(Nav.m_C.dLat, Nav.m_C.dLon, (double)altitude);
+                    pe.cartesianPoint = MathEngine.SphericalToCartesian(Nav.m_C.dLat, Nav.m_C.dLon, altitude);
                     Q.Add(pe);
                 }
 
@@ -1024,7 +1024,7 @@ namespace ALRITRA
                         // result is cached in _altitude.
                         float localAltitude = (float)(AP.m_Elevation * 0.30480370641307); // can be airport height
                         AP._altitude = (float)(currentWorld.EquatorialRadius + World.Settings.VerticalExaggeration * localAltitude);
-                        pe.cartesianPoint = MathEngine.SphericalToCartesian(AP.m_C.dLat, AP.m_C.dLon, (double)AP._altitude);
+                        pe.cartesianPoint = MathEngine.SphericalToCartesian(AP.m_C.dLat, AP.m_C.dLon, AP._altitude);
                         Q.Add(pe);
                     }
                 }
@@ -1036,7 +1036,7 @@ namespace ALRITRA
                         PointEntry pe = new PointEntry();
                         pe.C = AP.m_C;
                         pe.obj = AP;
-                        pe.cartesianPoint = MathEngine.SphericalToCartesian(AP.m_C.dLat, AP.m_C.dLon, (double)CWaypoint.m_Altitude);
+                        pe.cartesianPoint = MathEngine.SphericalToCartesian(AP.m_C.dLat, AP.m_C.dLon, CWaypoint.m_Altitude);
                         Q.Add(pe);
                     }
                 }
@@ -1137,8 +1137,7 @@ namespace ALRITRA
 
         static internal bool OnMouseDown(MouseEventArgs e)
         {
-            bool r = false;
-            return r;
+            return false;
         }
 
         static internal void OnMouseDownNoSelection(MouseEventArgs e)
