@@ -20,7 +20,7 @@ namespace ALRITRA
             mf = new Form1();
             // Measures how long the main form took to construct.
             TSpan = DateTime.Now - DTStart;
-            Properties.Settings.Default.SaveMainForm(mf);
+            Properties.Settings.Default.SetMainForm(mf);
             Application.EnableVisualStyles();
             // Overwritten to cover the time up to just before the message loop starts.
             TSpan = DateTime.Now - DTStart;

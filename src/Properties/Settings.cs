@@ -24,7 +24,7 @@ namespace ALRITRA.Properties
         /// <summary>
         /// Keeps the main form, so that saving first takes the camera position from it.
         /// </summary>
-        public void SaveMainForm(Form1 mf)
+        public void SetMainForm(Form1 mf)
         {
             mainForm = mf;
         }

@@ -80,7 +80,7 @@ namespace ALRITRA.Tests
             _offline = false;
             Mf = new Form1();
             Program.mf = Mf;
-            Properties.Settings.Default.SaveMainForm(Mf);
+            Properties.Settings.Default.SetMainForm(Mf);
             Item("statusStrip1", "toolStripStatusLabel1").TextChanged += (s, e) => _offline |= ((ToolStripItem)s).Text == "Off-line";
             _watch.Start();
             Mf.Show();
@@ -111,7 +111,7 @@ namespace ALRITRA.Tests
             _watch.Dispose();
             if (Mf != null && !Mf.IsDisposed)
                 Close();
-            Properties.Settings.Default.SaveMainForm(null);
+            Properties.Settings.Default.SetMainForm(null);
             Program.mf = null;
             foreach (KeyValuePair<FieldInfo, object> s in _saved)
                 s.Key.SetValue(null, s.Value);
