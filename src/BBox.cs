@@ -16,23 +16,23 @@ namespace ALRITRA
 
 		public override string ToString()
 		{
-			return string.Format("w:{0:F}; n:{1:F}; e:{2:F}; s:{3:F} ", (double)west / 360000d, (double)north / 360000d, (double)east / 360000d, (double)south / 360000d);
+			return string.Format("w:{0:F}; n:{1:F}; e:{2:F}; s:{3:F} ", west / 360000d, north / 360000d, east / 360000d, south / 360000d);
 		}
 
-		public void Set(int l, int t, int r, int b)
+		public void Set(int e, int n, int w, int s)
 		{
-			east = l;
-			north = t;
-			west = r;
-			south = b;
+			east = e;
+			north = n;
+			west = w;
+			south = s;
 		}
 
 		public void SetMax()
 		{
-			north = 32400000;
-			south = -32400000;
-			west = -64800000;
-			east = 64800000;
+			north = COORDINATE.MAX_LAT;
+			south = -COORDINATE.MAX_LAT;
+			west = -COORDINATE.MAX_LON;
+			east = COORDINATE.MAX_LON;
 		}
 
 		public void Clear()
@@ -44,7 +44,7 @@ namespace ALRITRA
 		{
 			get
 			{
-				return (float)north / 360000f;
+				return north / 360000f;
 			}
 			set
 			{
@@ -56,7 +56,7 @@ namespace ALRITRA
 		{
 			get
 			{
-				return (float)south / 360000f;
+				return south / 360000f;
 			}
 			set
 			{
@@ -68,7 +68,7 @@ namespace ALRITRA
 		{
 			get
 			{
-				return (float)east / 360000f;
+				return east / 360000f;
 			}
 			set
 			{
@@ -80,7 +80,7 @@ namespace ALRITRA
 		{
 			get
 			{
-				return (float)west / 360000f;
+				return west / 360000f;
 			}
 			set
 			{
