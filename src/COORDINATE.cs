@@ -119,7 +119,7 @@ namespace ALRITRA
 			int nDeg; // number of degrees
 			int nMin; // number of minutes
 			int fs; // remainder below one minute
-			int nSecs; // thousandths of a minute
+			int nThousandths; // thousandths of a minute
 			char chIndicator;
 			int arg = fLatitude ? Lat : Lon; // just to clarify
 
@@ -138,16 +138,16 @@ namespace ALRITRA
 				else
 					chIndicator = 'E';
 			}
-			nDeg = (int)arg / 360000;
-			// Example: 1 deg 30.5 min = 360000 + 183000 gives nDeg 1, nMin 30, fs 3000, nSecs 500,
+			nDeg = arg / 360000;
+			// Example: 1 deg 30.5 min = 360000 + 183000 gives nDeg 1, nMin 30, fs 3000, nThousandths 500,
 			// shown as 1°30.500.
 			nMin = (arg - nDeg * 360000) / 6000;
-			fs = (int)(arg - nDeg * 360000 - (nMin * 6000));
+			fs = arg - nDeg * 360000 - (nMin * 6000);
 			// fs is in 1/100 second; dividing by 6 gives thousandths of a minute (6000 units per
 			// minute).
-			nSecs = (int)((fs) / 6);
+			nThousandths = fs / 6;
 
-			return string.Format("{0}°{1:00}.{2:000}{3}", nDeg, nMin, nSecs, chIndicator);
+			return string.Format("{0}°{1:00}.{2:000}{3}", nDeg, nMin, nThousandths, chIndicator);
 		}
 		public bool IsNonZero()
 		{
@@ -185,9 +185,9 @@ namespace ALRITRA
 			bool N = (p[0] == 'N');
 			// Digits are taken by subtracting '0' with no validation, so a non-digit yields a
 			// wrong value rather than an error.
-			int DEG = ((int)(p[1] - '0')) * 10 + (int)(p[2] - '0');
-			int MIN = ((int)(p[3] - '0')) * 10 + (int)(p[4] - '0');
-			int SEC = ((int)(p[5] - '0')) * 10 + (int)(p[6] - '0');
+			int DEG = (p[1] - '0') * 10 + (p[2] - '0');
+			int MIN = (p[3] - '0') * 10 + (p[4] - '0');
+			int SEC = (p[5] - '0') * 10 + (p[6] - '0');
 
 			Latitude = 360000 * DEG + 6000 * MIN + (SEC * 100);
 			if (!N) Latitude = -Latitude;
@@ -199,9 +199,9 @@ namespace ALRITRA
 			// EDDDMMSS
 			if (p.Length < 8) return;
 			bool West = (p[0] == 'W');
-			int DEG = ((int)(p[1] - '0')) * 100 + ((int)(p[2] - '0')) * 10 + (int)(p[3] - '0');
-			int MIN = ((int)(p[4] - '0')) * 10 + (int)(p[5] - '0');
-			int SEC = ((int)(p[6] - '0')) * 10 + (int)(p[7] - '0');
+			int DEG = (p[1] - '0') * 100 + (p[2] - '0') * 10 + (p[3] - '0');
+			int MIN = (p[4] - '0') * 10 + (p[5] - '0');
+			int SEC = (p[6] - '0') * 10 + (p[7] - '0');
 			Longitude = 360000 * DEG + 6000 * MIN + (SEC * 100);
 			if (West) Longitude = -Longitude;
 			DoubleFromInt();
