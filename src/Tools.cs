@@ -567,7 +567,7 @@ namespace ALRITRA
             else
             {
                 string alt = null;
-                string rate = null;
+                string unit = null;
 
                 // Splits leading digits from the unit suffix. If the text starts with a non-digit,
                 // Nalt stays 0 and the whole string goes to Convert.ToInt32.
@@ -583,7 +583,7 @@ namespace ALRITRA
                 if (Nalt > 0)
                 {
                     alt = s.Substring(0, Nalt);
-                    rate = s.Substring(Nalt).Trim();
+                    unit = s.Substring(Nalt).Trim();
                 }
                 else
                 {
@@ -592,22 +592,22 @@ namespace ALRITRA
                 AL.altitude = Convert.ToInt32(alt);
                 AL.type = ALTTYPE.MSL;
 
-                if (rate != null)
+                if (unit != null)
                 {
                     // "MS" is tested before "M" so a suffix containing MSL is not taken as metres.
                     // A value in metres is converted to feet, with 3.2808 ft per m. STD marks a
                     // pressure altitude.
-                    if (rate.Contains("MS"))
+                    if (unit.Contains("MS"))
                     {
                         AL.type = ALTTYPE.MSL;
                         return (AL);
                     }
-                    else if (rate.Contains("M"))
+                    else if (unit.Contains("M"))
                     {
                         AL.altitude = (int)(AL.altitude * 3.2808);
                         return (AL);
                     }
-                    else if (rate.Contains("STD"))
+                    else if (unit.Contains("STD"))
                     {
                         AL.type = ALTTYPE.FL;
                         return (AL);
@@ -654,11 +654,11 @@ namespace ALRITRA
                 }
             }
             string radius;
-            string rate = null;
+            string unit = null;
             if (Nalt > 0)
             {
                 radius = p.Substring(0, Nalt);
-                rate = p.Substring(Nalt).Trim();
+                unit = p.Substring(Nalt).Trim();
             }
             else
                 radius = p;
@@ -667,13 +667,13 @@ namespace ALRITRA
 
             // "KM" and "SM" are tested before the bare "M" check because both contain M. A value
             // with no unit, or an unrecognised one, is read as nautical miles (×1852).
-            if (rate != null)
+            if (unit != null)
             {
-                if (rate.Contains("KM"))
+                if (unit.Contains("KM"))
                     return iRadius * 1000;
-                if (rate.Contains("SM"))
+                if (unit.Contains("SM"))
                     return (int)(iRadius * 1609.344);
-                if (rate.Contains("M"))
+                if (unit.Contains("M"))
                     return iRadius;
             }
             return (iRadius * 1852);
@@ -760,13 +760,13 @@ namespace ALRITRA
                 switch (cb)
                 {
                     case 1:
-                        mm = (int)mms * 60 * 10;
+                        mm = mms * 60 * 10;
                         break;
                     case 2:
-                        mm = (int)mms * 6 * 10;
+                        mm = mms * 6 * 10;
                         break;
                     case 3:
-                        mm = (int)mms * 6;
+                        mm = mms * 6;
                         break;
                     default:
                         throw new Exception(Error);
@@ -794,7 +794,7 @@ namespace ALRITRA
         //****    Long Lat TO (signed) Ascii Strings     *****/
         public static string LltoWs(int Ll, bool fLatitude, bool f302)
         {
-            int iDeg, iMin, iSec;
+            int iDeg, iMin, iThousandths;
 
             char card;
 
@@ -820,8 +820,8 @@ namespace ALRITRA
             // three digits after the point.
             iDeg = Ll / 360000;
             iMin = (Ll - iDeg * 360000) / 6000;
-            iSec = Ll - iDeg * 360000 - iMin * 6000;
-            iSec /= 6;
+            iThousandths = Ll - iDeg * 360000 - iMin * 6000;
+            iThousandths /= 6;
 
             if (f302)
             {
@@ -830,18 +830,18 @@ namespace ALRITRA
             }
             string s;
 
-            s = string.Format("{0}:{1}.{2}{3}", iDeg, iMin.ToString("00"), iSec.ToString("000"), card);
+            s = string.Format("{0}:{1}.{2}{3}", iDeg, iMin.ToString("00"), iThousandths.ToString("000"), card);
 
             return s;
         }
 
-        public static bool IsThreadStarted(Thread T)
+        public static bool IsThreadNotRunning(Thread T)
         {
             // True when the thread is unstarted or stopped. In other words, true when it is not
-            // running, whatever the variable name says.
-            bool fRunning = ((T.ThreadState & System.Threading.ThreadState.Unstarted) == System.Threading.ThreadState.Unstarted) || ((T.ThreadState & System.Threading.ThreadState.Stopped) == System.Threading.ThreadState.Stopped);
+            // running.
+            bool fNotRunning = ((T.ThreadState & System.Threading.ThreadState.Unstarted) == System.Threading.ThreadState.Unstarted) || ((T.ThreadState & System.Threading.ThreadState.Stopped) == System.Threading.ThreadState.Stopped);
 
-            return fRunning;
+            return fNotRunning;
         }
 
         public static string AttrToString(USER_ATTR A)
@@ -966,9 +966,9 @@ namespace ALRITRA
             foreach (COORDINATE c in aCoords)
             {
                 Vector3 point3d = MathEngine.SphericalToCartesian(c.dLat, c.dLon, altitude);
-                Vector3 xp3z = drawArgs.WorldCamera.Project(point3d);
-                circle2d[i].X = xp3z.X;
-                circle2d[i].Y = xp3z.Y;
+                Vector3 projected = drawArgs.WorldCamera.Project(point3d);
+                circle2d[i].X = projected.X;
+                circle2d[i].Y = projected.Y;
                 i++;
             }
             return circle2d;
@@ -990,27 +990,27 @@ namespace ALRITRA
             if (course2 >= PI2) course2 -= PI2;
 
             uint half = (uint)lineWidth / 2;
-            COORDINATE v701;
-            v701=PointOnRadialFrom(c1, half, (double)course1);
-            Vector3 start = MathEngine.SphericalToCartesian(v701.dLat, v701.dLon, altitude1);
+            COORDINATE corner;
+            corner=PointOnRadialFrom(c1, half, course1);
+            Vector3 start = MathEngine.SphericalToCartesian(corner.dLat, corner.dLon, altitude1);
             verts[0].X =  start.X;
             verts[0].Y =  start.Y;
             verts[0].Z =  start.Z;
 
-            v701 = PointOnRadialFrom(c1, half, (double)course2);
-            start = MathEngine.SphericalToCartesian(v701.dLat, v701.dLon, altitude1);
+            corner = PointOnRadialFrom(c1, half, course2);
+            start = MathEngine.SphericalToCartesian(corner.dLat, corner.dLon, altitude1);
             verts[1].X = start.X;
             verts[1].Y = start.Y;
             verts[1].Z = start.Z;
 
-            v701 = PointOnRadialFrom(c2, half, (double)course1);
-            start = MathEngine.SphericalToCartesian(v701.dLat, v701.dLon, altitude2);
+            corner = PointOnRadialFrom(c2, half, course1);
+            start = MathEngine.SphericalToCartesian(corner.dLat, corner.dLon, altitude2);
             verts[2].X = start.X;
             verts[2].Y = start.Y;
             verts[2].Z = start.Z;
 
-            v701 = PointOnRadialFrom(c2, half, (double)course2);
-            start = MathEngine.SphericalToCartesian(v701.dLat, v701.dLon, altitude2);
+            corner = PointOnRadialFrom(c2, half, course2);
+            start = MathEngine.SphericalToCartesian(corner.dLat, corner.dLon, altitude2);
             verts[3].X = start.X;
             verts[3].Y = start.Y;
             verts[3].Z = start.Z;
