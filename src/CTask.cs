@@ -624,8 +624,8 @@ typeof(UITypeEditor))]
             {
                 // A plain Line takes the first leg's course as its bearing, so the gate lies
                 // across the course. LineWithBearing uses the user's StartBearing instead.
-                uint rad0 = (startType == GATETYPE.Line ? (uint)waypoints[1].courseTrue : StartBearing);
-                ComputeGate(StartPoint.Position, startType, StartWidthMeters, rad0, ref gStart);
+                uint bearing = (startType == GATETYPE.Line ? (uint)waypoints[1].courseTrue : StartBearing);
+                ComputeGate(StartPoint.Position, startType, StartWidthMeters, bearing, ref gStart);
             }
 
             if (finishType == CTask.GATETYPE.FAI_90_degrees)
@@ -636,8 +636,8 @@ typeof(UITypeEditor))]
             {
                 // The finish line uses the final leg's inbound course unless a fixed bearing was
                 // chosen.
-                uint rad0 = (finishType == GATETYPE.Line ? (uint)FinishPoint.courseTrue : FinishBearing);
-                ComputeGate(FinishPoint.Position, finishType, FinishWidthMeters, rad0, ref gFinish);
+                uint bearing = (finishType == GATETYPE.Line ? (uint)FinishPoint.courseTrue : FinishBearing);
+                ComputeGate(FinishPoint.Position, finishType, FinishWidthMeters, bearing, ref gFinish);
             }
 
             // The rendered path is rebuilt only here, so every waypoint change must go through
@@ -662,8 +662,8 @@ typeof(UITypeEditor))]
             List<int> altitudes = new List<int>();
             List<Vector3> xyz = new List<Vector3>();
 
-            WorldWind.Angle crs;
-            crs = new Angle();
+            WorldWind.Angle legArc;
+            legArc = new Angle();
 
             double alt, finishAlt = 0.0;
             double crsRad;
@@ -709,12 +709,12 @@ typeof(UITypeEditor))]
                     Angle lon0 = Angle.FromDegrees(p0.Position.dLon);
                     Angle lon1 = Angle.FromDegrees(p1.Position.dLon);
 
-                    crs = MathEngine.SphericalDistance(p0_lat, lon0, p1_lat, lon1);
+                    legArc = MathEngine.SphericalDistance(p0_lat, lon0, p1_lat, lon1);
 
                     // The step count is truncated, and a leg of 0.25 degrees or less gets one
                     // point. The last waypoint always adds a single point.
-                    if (crs.Degrees > step)
-                        steps = (int)(crs.Degrees / step);
+                    if (legArc.Degrees > step)
+                        steps = (int)(legArc.Degrees / step);
 
                     crsRad = p1.CourseTrueRadians;
 
@@ -730,11 +730,11 @@ typeof(UITypeEditor))]
                 for (int x = 0; x < steps; x++)
                 {
                     COORDINATE acc;
-                    double a1;
+                    double altPoint;
                     if (x == 0)
                     {
                         acc = p0.Position;
-                        a1 = alt;
+                        altPoint = alt;
                     }
                     else
                     {
@@ -743,13 +743,13 @@ typeof(UITypeEditor))]
 
                         // Height is interpolated linearly along the leg by the fraction of the arc
                         // covered.
-                        a1 = (diff / crs.Radians) * finishAlt;
-                        a1 += alt;
+                        altPoint = (diff / legArc.Radians) * finishAlt;
+                        altPoint += alt;
                     }
-                    Target = MathEngine.SphericalToCartesian(acc.dLat, acc.dLon, a1);
+                    Target = MathEngine.SphericalToCartesian(acc.dLat, acc.dLon, altPoint);
                     xyz.Add(Target);
 
-                    altitudes.Add((int)a1);
+                    altitudes.Add((int)altPoint);
 
                     accs.Add(acc);
                 }
@@ -869,12 +869,12 @@ typeof(UITypeEditor))]
                 {
                     // One millisecond counts as one metre. Above speed 1, it is multiplied by
                     // speed/3 in integer division; for example, speed 9 gives 3 m per ms.
-                    int crs_meters_per_sec = timeElapsed;
+                    int metersFlown = timeElapsed;
 
                     if (Log.AnimationSpeed > 1)
-                        crs_meters_per_sec *= (Log.AnimationSpeed / 3);
+                        metersFlown *= (Log.AnimationSpeed / 3);
 
-                    legElapsed = crs_meters_per_sec;
+                    legElapsed = metersFlown;
                 }
 
                 // The last leg is stretched by 30 km so the camera flies on past the finish before
@@ -916,12 +916,12 @@ typeof(UITypeEditor))]
 
             Line line = new Line(drawArgs.device);
 
-            Angle diff = drawArgs.WorldCamera.TrueViewRange;
+            Angle viewRange = drawArgs.WorldCamera.TrueViewRange;
 
             // When zoomed in under 2 degrees of view range, the precomputed split lines are drawn
             // as wide lines. Further out, the path is resampled each frame at one tenth of the
             // view range.
-            if (diff.Degrees < 2)
+            if (viewRange.Degrees < 2)
             {
                 int alpha = 200;
                 int argb = Color.ToArgb();
@@ -967,7 +967,7 @@ typeof(UITypeEditor))]
 
                 double steprad = diffx * 0.01745329251994328;
                 bool isLastFrustumOutside = false;
-                Angle acrs = new Angle();
+                Angle legArc = new Angle();
                 for (int ixWp = 0; ixWp < this.waypoints.Count; ixWp++)
                 {
                     CTaskWpt wp = this.waypoints[ixWp];
@@ -1000,10 +1000,10 @@ typeof(UITypeEditor))]
                         Angle lon0 = Angle.FromDegrees(wp.Position.dLon);
                         Angle lon1 = Angle.FromDegrees(nextPoint.Position.dLon);
 
-                        acrs = MathEngine.SphericalDistance(p0_lat, lon0, p1_lat, lon1);
+                        legArc = MathEngine.SphericalDistance(p0_lat, lon0, p1_lat, lon1);
 
-                        if (acrs.Degrees > diffx)
-                            stepCrs = (int)(acrs.Degrees / diffx);
+                        if (legArc.Degrees > diffx)
+                            stepCrs = (int)(legArc.Degrees / diffx);
                         crs = nextPoint.CourseTrueRadians;
 
                         double alt1 = AvDb.currentWorld.EquatorialRadius + 10 + World.Settings.VerticalExaggeration * (nextPoint.elevation + localAGL) * 0.30480370641307;
@@ -1028,7 +1028,7 @@ typeof(UITypeEditor))]
                             double diffy = steprad * i;
                             acc = Tools.PointOnRadialFrom(wp.Position, diffy, crs);
 
-                            finalAlt = (diffy / acrs.Radians) * deltaAlt;
+                            finalAlt = (diffy / legArc.Radians) * deltaAlt;
                             finalAlt += alt;
                         }
 
