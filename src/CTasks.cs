@@ -590,14 +590,14 @@ namespace ALRITRA
                         Vector3 v3c = MathEngine.SphericalToCartesian(curCoords.dLat, curCoords.dLon, eleMeters);
                         Vector3 v3me = MathEngine.SphericalToCartesian(meCoords.dLat, meCoords.dLon, eleMeters);
 
-                        Vector3 projectedMe = drawArgs.WorldCamera.Project(v3c);
-                        Vector3 projectedC = drawArgs.WorldCamera.Project(v3me);
+                        Vector3 projectedC = drawArgs.WorldCamera.Project(v3c);
+                        Vector3 projectedMe = drawArgs.WorldCamera.Project(v3me);
 
                         Vector2[] startList = new Vector2[2];
-                        startList[0].X = (int)projectedMe.X;
-                        startList[0].Y = (int)projectedMe.Y;
-                        startList[1].X = (int)projectedC.X;
-                        startList[1].Y = (int)projectedC.Y;
+                        startList[0].X = (int)projectedC.X;
+                        startList[0].Y = (int)projectedC.Y;
+                        startList[1].X = (int)projectedMe.X;
+                        startList[1].Y = (int)projectedMe.Y;
 
 
                         line.Width = T.LineWidth;
@@ -729,7 +729,7 @@ namespace ALRITRA
 
             for (int ix = 0; ix < aCoords.Length; ix++)
             {
-                Vector3 V3 = MathEngine.SphericalToCartesian(aCoords[ix].dLat, aCoords[ix].dLon,(double) altitude);
+                Vector3 V3 = MathEngine.SphericalToCartesian(aCoords[ix].dLat, aCoords[ix].dLon, altitude);
 
                 Vector3 projected = drawArgs.WorldCamera.Project(V3);
 
@@ -754,13 +754,13 @@ namespace ALRITRA
             // long-leg ratio and cap the longest leg at 0.45 of the total.
             uint limitA =  750000;
 
-            bool fA001 = distanceArc < limitA ? false : true; 
+            bool fLargeTriangle = distanceArc < limitA ? false : true; 
             
 
             const float u0 = 0.25f;
             const float w0 = 0.28f;
 
-            float C2 = fA001 ? u0 : w0;
+            float C2 = fLargeTriangle ? u0 : w0;
 
             // c2 is the fixed leg's share of the total distance; for a 100 km leg and a 400 km
             // total, c2 = 0.25.
@@ -777,7 +777,7 @@ namespace ALRITRA
             List<COORDINATE> C_Arc = new List<COORDINATE>();
 
             float u2, u3;
-            if (fA001)
+            if (fLargeTriangle)
             {
                 u2 = 0.25f;
                 u3 = 1f - c2 - u2;
@@ -879,9 +879,9 @@ namespace ALRITRA
                 rMax = distance * 100 / 25;
 
             // This is a point inside the area, used as the centre vertex of the triangle fan.
-            uint v1 = (uint)(rMax * 0.32);
-            COORDINATE v2 = 
-                Tools.PointOnRadialFrom(Mid, v1, rCourseCB + direction * (Math.PI / 2));
+            uint fanCenterDistance = (uint)(rMax * 0.32);
+            COORDINATE fanCenter = 
+                Tools.PointOnRadialFrom(Mid, fanCenterDistance, rCourseCB + direction * (Math.PI / 2));
               
 
 
@@ -954,7 +954,7 @@ namespace ALRITRA
             //first point is in the middle
             FAIarea.aPosColored = new CustomVertex.PositionColored[FAIarea.aCoordsArea.Length + 1];
 
-                Vector3 V0 = MathEngine.SphericalToCartesian(v2.dLat, v2.dLon,(double) altitude);
+                Vector3 V0 = MathEngine.SphericalToCartesian(fanCenter.dLat, fanCenter.dLon, altitude);
                 FAIarea.aPosColored[0].X = V0.X;
                 FAIarea.aPosColored[0].Y = V0.Y;
                 FAIarea.aPosColored[0].Z = V0.Z;
@@ -962,7 +962,7 @@ namespace ALRITRA
            
             for (int ix = 0; ix < FAIarea.aCoordsArea.Length; ix++)
             {
-                Vector3 V3 = MathEngine.SphericalToCartesian(FAIarea.aCoordsArea[ix].dLat, FAIarea.aCoordsArea[ix].dLon, (double)altitude);
+                Vector3 V3 = MathEngine.SphericalToCartesian(FAIarea.aCoordsArea[ix].dLat, FAIarea.aCoordsArea[ix].dLon, altitude);
 
                 FAIarea.aPosColored[ix + 1].X = V3.X;
                 FAIarea.aPosColored[ix + 1].Y = V3.Y;
