@@ -512,8 +512,8 @@ namespace ALRITRA
                 return null;
 
             int i;
-            long diff_part1;
-            double diff_part2;
+            long latDeg;
+            double latMin;
 
             CountryDescriptor country = aCountryDescriptor[cbCountries.SelectedIndex];
             string url = string.Format("http://www.segelflugszene.de/olc-cgi/olc-{0}/olc?", country.id.ToLower());
@@ -563,12 +563,12 @@ namespace ALRITRA
                     // Positions are stored in units of 1/360000 degree, so 6000 units make one
                     // arc-minute. Example: Lat 17,712,000 gives 49 degrees and a remainder of
                     // 72,000, which is 12.000 minutes, sent as bg=49, bm=12, bmd=000.
-                    diff_part1 = Math.Abs(wpt.Position.Lat) / 360000;
+                    latDeg = Math.Abs(wpt.Position.Lat) / 360000;
                     // Minutes with a fraction; the whole minutes and the thousandths are sent as
                     // separate fields below.
-                    diff_part2 = (double)Math.Abs(wpt.Position.Lat) % 360000 / 6000d;
-                    long diff_part1_long2 = Math.Abs(wpt.Position.Lon) / 360000;
-                    double diff_part2_long2 = (double)Math.Abs(wpt.Position.Lon) % 360000 / 6000d;
+                    latMin = (double)Math.Abs(wpt.Position.Lat) % 360000 / 6000d;
+                    long lonDeg = Math.Abs(wpt.Position.Lon) / 360000;
+                    double lonMin = (double)Math.Abs(wpt.Position.Lon) % 360000 / 6000d;
 
                     // Field names join the prefix ("w" or "fai") with the waypoint index, e.g.
                     // "w0bh", "fai2lg". Sign goes into the hemisphere letter; degrees and minutes
@@ -576,10 +576,10 @@ namespace ALRITRA
                     string defineWaypoint = string.Format(
                         "&{0}{1}bh={2}&{0}{1}bg={3:00}&{0}{1}bm={4:00}&{0}{1}bmd={5:000}&{0}{1}lh={6}&{0}{1}lg={7:000}&{0}{1}lm={8:00}&{0}{1}lmd={9:000}",
                         optimizedFor_prefix, i,
-                        wpt.Position.Lat > 0 ? "N" : "S", diff_part1,
-                        (int)Math.Floor(diff_part2), Math.Abs(wpt.Position.Lat) % 6000 / 6,
-                        wpt.Position.Lon < 0 ? "W" : "E", diff_part1_long2,
-                        (int)Math.Floor(diff_part2_long2), Math.Abs(wpt.Position.Lon) % 6000 / 6);
+                        wpt.Position.Lat > 0 ? "N" : "S", latDeg,
+                        (int)Math.Floor(latMin), Math.Abs(wpt.Position.Lat) % 6000 / 6,
+                        wpt.Position.Lon < 0 ? "W" : "E", lonDeg,
+                        (int)Math.Floor(lonMin), Math.Abs(wpt.Position.Lon) % 6000 / 6);
 
                     url += defineWaypoint;
                 }
@@ -656,7 +656,7 @@ namespace ALRITRA
         /// </summary>
         private void SelectClosestAirport(GPSFIX fix)
         {
-            int minDistance = 64800000;
+            int minDistance = COORDINATE.MAX_LON;
             int dlat, dlon, dist;
             int lat = fix.Pos.Lat;
             int lon = fix.Pos.Lon;
