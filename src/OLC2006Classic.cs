@@ -18,7 +18,6 @@ namespace ALRITRA {
 			GPSFIX[] dpStart = log._logDP;
 			int ix, iy;
 			ArrayList ranges = new ArrayList();
-			GPSFIX evaluau;
 			double altStart;
 
 			int max = dpStart.Length - 1;
@@ -31,8 +30,7 @@ namespace ALRITRA {
 			} else {
 				// Find the widest ranges whose altitude loss is within 1000m
 				for (iy=startOverall; iy<stopOverall; iy++) {
-					evaluau=dpStart[iy];
-					altStart=evaluau.GPSAltitude;
+					altStart=dpStart[iy].GPSAltitude;
 					for (ix=stopOverall; ix>iy; ix--) {
 						if (altStart - dpStart[ix].GPSAltitude <= 1000 && ix - iy > lastx) {
 							ranges.Add(new int[] { iy, ix });
