@@ -127,11 +127,11 @@ namespace ALRITRA {
 						int[] decisionsPrev = mlaDecisions[r];
 						double[] maxLenArrayNext = maxLenArray[r-1];
 						double logged;
-						float[] rowtest;
+						float[] lengthRow;
 
 						// search for next turn point in the range, from start to the end point
 						for(int n=rangeStart; n<=rangeStop; n++) {
-							rowtest = log.lengthMatrix[n];
+							lengthRow = log.lengthMatrix[n];
 
 							// dynamic programming core technique
 							logged = maxLenArrayPrev[n];
@@ -140,7 +140,7 @@ namespace ALRITRA {
 							for(int l=rangeStart; l<n; l++) {
 								// Each length-matrix row is indexed only by smaller indices, with
 								// n greater than l here.
-								double distance = maxLenArrayNext[l] + w*(rowtest[l]);
+								double distance = maxLenArrayNext[l] + w*(lengthRow[l]);
 								if(distance>logged) {
 									maxLenArrayPrev[n]=distance;
 									decisionsPrev[n]=l;
@@ -186,20 +186,20 @@ namespace ALRITRA {
 			int lowindex = decisions[0];
 
 			// lowest point between release from tow and the start point is the departure
-			GPSFIX it = log[relaseFromTow];
-			int relaseFromTowAlt = it.GPSAltitude;
+			GPSFIX lowestFix = log[relaseFromTow];
+			int relaseFromTowAlt = lowestFix.GPSAltitude;
 			GPSFIX first = log._logDP[lowindex];
 			// first.ixNonDP maps the decimated start fix back to an index in the full log, so the
 			// search runs over every fix from release to the start.
 			for (r = relaseFromTow; r < first.ixNonDP; r++) {
 				if (log[r].GPSAltitude < relaseFromTowAlt) {
-					it = log[r];
-					relaseFromTowAlt = it.GPSAltitude;
+					lowestFix = log[r];
+					relaseFromTowAlt = lowestFix.GPSAltitude;
 				}
 			}
 			
 			// Departure time is the time of the lowest fix found, not of the start point.
-			Form1.wpConfig.OLCDeclaration.TimeDeparture_UTC = Tools.LogTimestampToString(it.TimeStamp);
+			Form1.wpConfig.OLCDeclaration.TimeDeparture_UTC = Tools.LogTimestampToString(lowestFix.TimeStamp);
 			
 			int timestamp1 = 0;
 			int timestamp2;
@@ -219,13 +219,13 @@ namespace ALRITRA {
 				} else
 					name = "TP " + r;
 				
-				GPSFIX i = dpStart[decisions[r]];
+				GPSFIX fix = dpStart[decisions[r]];
 				// Altitude is converted with the platform's elevation helper before being placed
 				// on the globe.
-				double AltitudeAGL = Elevation.ElevationMToAltitude(i.GPSAltitude);
-				Vector3 position = WorldWind.MathEngine.SphericalToCartesian(i.Pos.dLat,i.Pos.dLon,AltitudeAGL);
+				double AltitudeAGL = Elevation.ElevationMToAltitude(fix.GPSAltitude);
+				Vector3 position = WorldWind.MathEngine.SphericalToCartesian(fix.Pos.dLat,fix.Pos.dLon,AltitudeAGL);
 				// 3.2808 converts metres to feet, e.g. 1000 m gives 3280 ft after truncation.
-				CTaskWpt newpt = new CTaskWpt(null,name,"Optimized",i.Pos,(int)(i.GPSAltitude * 3.2808),0,"FromOptimizer", position);
+				CTaskWpt newpt = new CTaskWpt(null,name,"Optimized",fix.Pos,(int)(fix.GPSAltitude * 3.2808),0,"FromOptimizer", position);
 				optimizedTask.waypoints.Add(newpt);
 			}
 
