@@ -102,14 +102,14 @@ namespace ALRITRA {
 
 			int startP1, stopP1, startP2, stopP2;
 			startP1 = triangleStart[0]; stopP1 = triangleStop[0];
-			int triangleSize = 0;
+			int percentDone = 0;
 			for (a = startP1; a <= stopP1; a += step)	{
 				if (firstRun)
 					triangleStart[1] = a + step - 1;
 				if (stopP1 > triangleStart0) {
 					// Progress is the share of the first-point range already scanned.
-					triangleSize = (100*(a - triangleStart0)) / (stopP1 - triangleStart0);
-					backgroundWorker.ReportProgress(triangleSize, "Optimizing FAI triangle...");
+					percentDone = (100*(a - triangleStart0)) / (stopP1 - triangleStart0);
+					backgroundWorker.ReportProgress(percentDone, "Optimizing FAI triangle...");
 				}
 				startP2 = triangleStart[1]; stopP2 = triangleStop[1];
 				for (b = startP2; b <= stopP2; b += step)	{
