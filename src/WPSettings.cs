@@ -446,7 +446,7 @@ namespace ALRITRA
                     string s = RecentFlights[i];
                     ToolStripMenuItem t;
                     t = new ToolStripMenuItem(s);
-                    t.Click += new EventHandler(I_Click);
+                    t.Click += new EventHandler(RecentFlight_Click);
                     // This tag is the marker that AddToMostRecentFlights uses to find and delete
                     // these items before rebuilding them.
                     t.Tag = this;
@@ -503,8 +503,8 @@ namespace ALRITRA
         }
         #endregion
 
-        #region I_Click
-        public void I_Click(object sender, EventArgs e)
+        #region RecentFlight_Click
+        public void RecentFlight_Click(object sender, EventArgs e)
         {
             // For a ToolStripMenuItem, ToString returns its Text, and the Text was set to the
             // stored file path when the item was created.
