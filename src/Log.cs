@@ -165,11 +165,9 @@ namespace ALRITRA
         private void ComputeLeftRightWind(bool fZentaNixPRO)
         {
 
-            // This local CirclingArgs shadows the windCalc field; calls through this.windCalc
-            // reach the WindCalc instance.
-            CirclingArgs windCalc = new CirclingArgs();
+            CirclingArgs circling = new CirclingArgs();
             // Reads _log[1], so this method needs at least two fixes or it throws.
-            windCalc.LastHeading = _log[1].Course;
+            circling.LastHeading = _log[1].Course;
             this.windCalc.SetHeading(_log[0].Course);
             _log[0].ixNonDP = 0;
             for (int ix = 1; ix < _log.Length; ix++)
@@ -183,7 +181,7 @@ namespace ALRITRA
                 {
                     dT = 0;
                 }
-                windCalc.LastHeading = windCalc.Heading;
+                circling.LastHeading = circling.Heading;
 
                 // 0.5144446 converts knots to m/s, so the wind estimator works in SI units;
                 // dirTurn is written back into the fix by reference.
@@ -383,7 +381,7 @@ namespace ALRITRA
                         index -= 4;
 
                         // decode wisely
-                        ixENL = (sLogText[index] - (char)48) * 10 + sLogText[index + 1] - (char)48;
+                        ixENL = (sLogText[index] - 48) * 10 + sLogText[index + 1] - 48;
                         // IGC byte positions count from 1; 36 becomes index 35 for the B record.
                         ixENL--; // field is declared in the IGC file count starting from 1, but ixENL should be a 0 based index
                     }
@@ -488,7 +486,7 @@ namespace ALRITRA
                 if (WPPROFile == false)
                 {
                     // Calculate distances, distance cumulative, all speeds en vario...
-                    const float fKtsToMperS = 1.943844f;
+                    const float fMperSToKts = 1.943844f;
                     int Eval_speedfiltering = (int)Form1.wpConfig.Stats.GroundSpeedFilter;
                     int Eval_variofiltering = (int)Form1.wpConfig.Stats.VarioFilter;
 
@@ -533,10 +531,10 @@ namespace ALRITRA
                                 // So fix average speed between to points data to TAS, and apply noise filtering.
                                 // Don't bother to forward "compute" past speeds, just go ahead...
                                 // Keep in "running speed" the past speed computed (for the noise filtering function).
-                                float fSpeedMpsThis = fDistThis * fKtsToMperS / timeElapsed;
+                                float fSpeedKtsThis = fDistThis * fMperSToKts / timeElapsed;
                                 // Each raw speed is smoothed towards the previous filtered value
                                 // using the configured ground-speed filter.
-                                speed_kts = Tools.EulerIntegrateF(speed_kts, fSpeedMpsThis - speed_kts, timeElapsed, Eval_speedfiltering); // filter out noise
+                                speed_kts = Tools.EulerIntegrateF(speed_kts, fSpeedKtsThis - speed_kts, timeElapsed, Eval_speedfiltering); // filter out noise
                                 gpsThis.SpeedTAS = gpsThis.SpeedKts = speed_kts;
                             }
 
@@ -633,7 +631,7 @@ namespace ALRITRA
             {
                 // Roll is heading change scaled by 25 per unit time, then sign-flipped and clamped
                 // to ±45°: 90° in 2 units gives -1.8, clamped to -0.785.
-                FixThis.roll = (float)(course / (deltaT * 25f));	// A turn shears a degree in anticipation along the second, so roll is proportional to the shear
+                FixThis.roll = course / (deltaT * 25f);	// A turn shears a degree in anticipation along the second, so roll is proportional to the shear
                 FixThis.roll = -FixThis.roll;
                 if (FixThis.roll > Math.PI / 4f)
                     FixThis.roll = (float)(Math.PI / 4f);
@@ -648,7 +646,7 @@ namespace ALRITRA
             FixThis.roll = filteredRoll;
             float dv = FixThis.SpeedKts - FixPrevious.SpeedKts;
             // Pitch is speed change over ten times the gap: 5 kt in 1 unit gives 0.5.
-            FixThis.pitch = (float)(dv / (deltaT * 10f));
+            FixThis.pitch = dv / (deltaT * 10f);
         }
 
         // ===================================================
@@ -677,7 +675,7 @@ namespace ALRITRA
                                 if (fValue > 1f)
                                     fValue = 1f;
                                 byte c = (byte)(255.0f * fValue);
-                                _logxyz[ix].Color = Color.FromArgb(0, (int)c, 0).ToArgb();
+                                _logxyz[ix].Color = Color.FromArgb(0, c, 0).ToArgb();
                             }
                             else
                             {
@@ -685,7 +683,7 @@ namespace ALRITRA
                                 if (fValue > 1f)
                                     fValue = 1f;
                                 byte c = (byte)(255.0f * fValue);
-                                _logxyz[ix].Color = Color.FromArgb((int)c, 0, 0).ToArgb();
+                                _logxyz[ix].Color = Color.FromArgb(c, 0, 0).ToArgb();
                             }
                         }
                         break;
@@ -701,7 +699,7 @@ namespace ALRITRA
                             if (fValue > 1f)
                                 fValue = 1f;
                             byte c = (byte)(255.0f * fValue);
-                            _logxyz[ix].Color = Color.FromArgb((int)c, (int)(255 - c), 0).ToArgb();
+                            _logxyz[ix].Color = Color.FromArgb(c, 255 - c, 0).ToArgb();
                         }
                         break;
                     }
@@ -714,7 +712,7 @@ namespace ALRITRA
                             // the log's own maximum.
                             fValue = _log[ix].SpeedKts / maxSpeed;
                             byte c = (byte)(255.0f * fValue);
-                            _logxyz[ix].Color = Color.FromArgb((int)c, (int)(255 - c), 0).ToArgb();
+                            _logxyz[ix].Color = Color.FromArgb(c, 255 - c, 0).ToArgb();
                         }
                         break;
                     }
@@ -731,7 +729,7 @@ namespace ALRITRA
                             if (fValue > 1f) fValue = 1f;
                             if (fValue < 0f) fValue = 0f;
                             byte c = (byte)(255.0f * fValue);
-                            _logxyz[ix].Color = Color.FromArgb((int)(255 - c), (int)c, 0).ToArgb();
+                            _logxyz[ix].Color = Color.FromArgb(255 - c, c, 0).ToArgb();
                         }
                         break;
                     }
