@@ -171,53 +171,52 @@ namespace ALRITRA
                     return;
                 }
             }
-            LOGDESCRIPTOR lOG = new LOGDESCRIPTOR();
+            LOGDESCRIPTOR descriptor = new LOGDESCRIPTOR();
             string[] row;
             row = new string[13];
             // The grid row is added before reading, so every failure path below has to remove it
             // again.
             int index = flightGridView.Rows.Add(row);
-            lOG.fileName = FileName;
+            descriptor.fileName = FileName;
             // Index wraps after use, so it always stays within the array.
             Color c = logColors[ixlogColor++];
             if (ixlogColor >= logColors.Length)
                 ixlogColor = 0;
-            lOG.logRow = flightGridView.Rows[index];
+            descriptor.logRow = flightGridView.Rows[index];
             flightGridView.ClearSelection();
             
-            lOG.log = new Log(worldWindow, lOG, sModel, c.ToArgb());
+            descriptor.log = new Log(worldWindow, descriptor, sModel, c.ToArgb());
             try
             {
-                if (lOG.log.ReadLog(FileName))
+                if (descriptor.log.ReadLog(FileName))
                 {
-                    String S = String.Format("{0} read OK.", FileName);
-                    Program.mf.Status(S);
+                    Program.mf.Status(String.Format("{0} read OK.", FileName));
                 }
                 else
                 {
                     Program.mf.Status(String.Format("Reading of {0} failed.", FileName));
-                    lOG.log.Dispose();
-                    flightGridView.Rows.Remove(lOG.logRow);
+                    descriptor.log.Dispose();
+                    flightGridView.Rows.Remove(descriptor.logRow);
                     return;
                 }
                 // Only a successfully read log is put on the globe.
-                worldWindow.CurrentWorld.RenderableObjects.Add(lOG.log);
+                worldWindow.CurrentWorld.RenderableObjects.Add(descriptor.log);
 
             }
             catch (Exception E)
             {
                 Program.mf.Status(String.Format("Reading of {0} failed. {1}", FileName, E.Message));
-                lOG.log.Dispose();
-                flightGridView.Rows.Remove(lOG.logRow);
+                descriptor.log.Dispose();
+                flightGridView.Rows.Remove(descriptor.logRow);
                 return;
             }
 
 
-            lOG.logRow.Cells[0].Style.BackColor = c;
+            descriptor.logRow.Cells[0].Style.BackColor = c;
             Form1.wpConfig.AddToMostRecentFlights(FileName);
             // FileName is full name
 
-            int ix = btnFiles.Items.Add(lOG.fileName);
+            int ix = btnFiles.Items.Add(descriptor.fileName);
             btnFiles.Items[0] = String.Format("{0} files.", ix);
 
             // The first flight is selected directly; with several open, the summary entry is
@@ -230,21 +229,21 @@ namespace ALRITRA
             {
                 btnFiles.SelectedIndex = 0;
             }
-            lOG.stats = new Statistics(lOG);
-            lOG.stats.RefreshStats();
+            descriptor.stats = new Statistics(descriptor);
+            descriptor.stats.RefreshStats();
             // Read after RefreshStats, which is where tz is set.
-            lOG.TimeZone = lOG.stats.tz;
+            descriptor.TimeZone = descriptor.stats.tz;
 
 
-            lOG.stats.Show(dockPanel, WeifenLuo.WinFormsUI.Docking.DockState.Document);
-            lOG.log.ShowFirstFix();
+            descriptor.stats.Show(dockPanel, WeifenLuo.WinFormsUI.Docking.DockState.Document);
+            descriptor.log.ShowFirstFix();
             if (Log.logColoring == LogColoring.SEGMENTS)
             {
                 // In segment colouring the vertex data is built here; other modes skip this call.
-                lOG.log.ToXYZ();
+                descriptor.log.ToXYZ();
             }
             // Added to the list last, so a failure above leaves no half-registered flight behind.
-            openLogs.Add(lOG);
+            openLogs.Add(descriptor);
 
             Program.mf.AdjustWindow3DSplitter();
             Program.mf.window3D.Show();
