@@ -77,10 +77,10 @@ namespace ALRITRA
 			this.posLastDisplayed = log._log[ixLog].Pos;
 			this.glider = new MeshObject("Plane", sModel, this.worldWindow.CurrentWorld, this.worldWindow.DrawArgs, Form1.wpConfig.Glider.Scale);
 			this.glider.SetOffset(180.0f, 0, 180.0f);
-			this.glider.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, (short)log._log[ixLog].GPSAltitude, (float)0, (float)0, 0, false);
+			this.glider.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, log._log[ixLog].GPSAltitude, 0, 0, 0, false);
 
 			// Camera starts 15000 above the first moving fix's altitude.
-			this.worldWindow.DrawArgs.WorldCamera.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, 0, (double)log._log[ixLog].GPSAltitude + 15000, 35, 0);
+			this.worldWindow.DrawArgs.WorldCamera.SetPosition((float)posLastDisplayed.dLat, (float)posLastDisplayed.dLon, 0, log._log[ixLog].GPSAltitude + 15000, 35, 0);
 			return;
 		}
 
@@ -165,34 +165,34 @@ namespace ALRITRA
             this.vProjectedPosition.Z = log._logxyz[ixLog].Z;
             
             // update the gridview of the main window (the satelite data .net object gridview only updates once per sec)
-            DataGridViewCellCollection C = this.descriptor.logRow.Cells;
+            DataGridViewCellCollection cells = this.descriptor.logRow.Cells;
             int adjTimestamp = this.fixStart.TimeStamp + this.descriptor.TimeZone;
             adjTimestamp = Tools.TsNormalize(adjTimestamp);
-            C[2].Value = Tools.TimestampToTimeString(adjTimestamp);
-            C[3].Value = Tools.GetAltitudeStringFromMeters(fixStart.GPSAltitude);
-            C[4].Value = Tools.GetVarioStringFromMeters(fixStart.Vario);
+            cells[2].Value = Tools.TimestampToTimeString(adjTimestamp);
+            cells[3].Value = Tools.GetAltitudeStringFromMeters(fixStart.GPSAltitude);
+            cells[4].Value = Tools.GetVarioStringFromMeters(fixStart.Vario);
             // SpeedKts is converted to m/s: 1 m/s = 1.943844 knots.
-            C[5].Value = Tools.GetSpeedStringFromMS((float)(fixStart.SpeedKts / 1.943844));
+            cells[5].Value = Tools.GetSpeedStringFromMS((float)(fixStart.SpeedKts / 1.943844));
             if (this.descriptor.stats != null)
             {
                 Statistics.GridSegment seg = this.descriptor.stats.SegmentFromFixIndex(ixLog);
                 if (seg != null)
                 {
-                    C[6].Value = seg.dir.ToString();
-                    C[9].Value = Tools.GetVarioStringFromMeters(seg.avgVario);
-                    C[7].Value = Tools.TimestampToTimeString(seg.duration);
-                    C[8].Value = Tools.GetAltitudeStringFromMeters(seg.altDelta);
+                    cells[6].Value = seg.dir.ToString();
+                    cells[9].Value = Tools.GetVarioStringFromMeters(seg.avgVario);
+                    cells[7].Value = Tools.TimestampToTimeString(seg.duration);
+                    cells[8].Value = Tools.GetAltitudeStringFromMeters(seg.altDelta);
                     if (seg.dir == DIR_STATS.Straight)
                     {
-                        C[10].Value = Tools.GetSpeedStringFromMS((float)seg.avgGroundSpeed);
-                        C[11].Value = Tools.GetDistanceStringFromMeters(seg.distance);
-                        C[12].Value = seg.LD;
+                        cells[10].Value = Tools.GetSpeedStringFromMS((float)seg.avgGroundSpeed);
+                        cells[11].Value = Tools.GetDistanceStringFromMeters(seg.distance);
+                        cells[12].Value = seg.LD;
                     }
                     else // clear straight data
-                        C[10].Value = C[11].Value = C[12].Value = null;
+                        cells[10].Value = cells[11].Value = cells[12].Value = null;
                 }
                 else // clear segment data
-                    C[12].Value = C[11].Value = C[6].Value = C[10].Value = C[9].Value = C[7].Value = C[8].Value = null;
+                    cells[12].Value = cells[11].Value = cells[6].Value = cells[10].Value = cells[9].Value = cells[7].Value = cells[8].Value = null;
             }
 			return timeStart;
         }
@@ -238,7 +238,7 @@ namespace ALRITRA
             // Course is stored in degrees; 0.0174532925199433 is pi/180 to convert to radians.
             glider.SetPosition((float)fixInterpolated.Pos.dLat, (float)fixInterpolated.Pos.dLon, fixInterpolated.GPSAltitude, (float)(fixInterpolated.Course * 0.0174532925199433), fixInterpolated.pitch, fixInterpolated.roll, this.IHaveCamera);
 			if (this.IHaveCamera)
-				drawArgs.WorldCamera.SetPosition((float)fixInterpolated.Pos.dLat, (float)fixInterpolated.Pos.dLon, 0, (double)fixInterpolated.GPSAltitude, double.NaN, 0);
+				drawArgs.WorldCamera.SetPosition((float)fixInterpolated.Pos.dLat, (float)fixInterpolated.Pos.dLon, 0, fixInterpolated.GPSAltitude, double.NaN, 0);
 		}
 
 		private void AdvanceFix(int iAdvance)
@@ -286,7 +286,7 @@ namespace ALRITRA
 						break;
 					ixLog++;
 				}
-                this.worldWindow.GotoLatLonAltitude(this.log._log[ixLog].Pos.dLat, this.log._log[ixLog].Pos.dLon, (double)(WorldWind.World.Settings.VerticalExaggeration * this.log._log[ixLog].Altitude + 10000));
+                this.worldWindow.GotoLatLonAltitude(this.log._log[ixLog].Pos.dLat, this.log._log[ixLog].Pos.dLon, WorldWind.World.Settings.VerticalExaggeration * this.log._log[ixLog].Altitude + 10000);
             }
             // Resets the pair clock so the time spent paused or stopped is not counted as elapsed
             // animation.
