@@ -73,20 +73,20 @@ namespace ALRITRA
 				Course =	(short)((s[35]-48)*100 + (s[36]-48)*10 + (s[37]-48));
 				int ispeed =	(s[38]-48)*100 + (s[39]-48)*10 + (s[40]-48);
 				// The speed field is taken as km/h: 100 becomes 53.9968 knots.
-				SpeedKts = (float) (ispeed * 0.539968f); //CONVERSION KM/H INTO KNOT
+				SpeedKts = ispeed * 0.539968f; //CONVERSION KM/H INTO KNOT
 
 				if (fWPPRO)
 				{
 				// PTAS
-					int ipalt, iptek;
+					int iptas, iptek;
 					// As with altitude, a minus sign leaves two digits, giving -99 to 999.
 					if (s[41]=='-')														// 'A00606' -88888
 					{
-						ipalt = (s[42]-48)*10 + (s[43]-48);
-						ipalt = -ipalt;
+						iptas = (s[42]-48)*10 + (s[43]-48);
+						iptas = -iptas;
 					}
 					else
-						ipalt = (s[41]-48)*100 + (s[42]-48)*10 + (s[43]-48);
+						iptas = (s[41]-48)*100 + (s[42]-48)*10 + (s[43]-48);
 					if (s[44]=='-')														// 'A00606' -88888
 					{
 						iptek = (s[45]-48)*10 + (s[46]-48);
@@ -94,7 +94,7 @@ namespace ALRITRA
 					}
 					else
 						iptek = (s[44]-48)*100 + (s[45]-48)*10 + (s[46]-48);
-					SpeedTAS = (float) (ipalt * 0.539968f); //CONVERSION KM/H INTO KNOT
+					SpeedTAS = iptas * 0.539968f; //CONVERSION KM/H INTO KNOT
 					// The field is in tenths of m/s, so 25 gives 2.5 m/s.
 					Vario = (float)(iptek / 10.0);					// vario in 0.1 meter / sec
 				}

@@ -191,13 +191,13 @@ namespace ALRITRA
 
 		public short WindProDir { get { return (short)(this.AverageWindPro.Direction); } }
 
-		public float WindProMagnitude { get { return (float)(this.AverageWindPro.Magnitude); } }
+		public float WindProMagnitude { get { return this.AverageWindPro.Magnitude; } }
 
 		public Radial WindAdv { get { return this.AverageWindAdv; } }
 
 		public short WindAdvDir { get { return (short)AverageWindAdv.Direction; } }
 
-		public float WindAdvMagnitude { get { return (float)AverageWindAdv.Magnitude; } }
+		public float WindAdvMagnitude { get { return AverageWindAdv.Magnitude; } }
 
 		public bool Circling { get { return this.bCircling; } }
 
@@ -239,7 +239,7 @@ namespace ALRITRA
 		{
 
 			// Folds the wrap at 360: headings 350 and 10 give 20, not 340.
-			float deltaHeading = (float)Math.Abs(NewHeading - LastHeading);
+			float deltaHeading = Math.Abs(NewHeading - LastHeading);
 			if (deltaHeading > 180)
 				deltaHeading = 360 - deltaHeading; // this deltaHeading is required to be positive 
 
