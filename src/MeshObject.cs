@@ -206,15 +206,15 @@ namespace ALRITRA
 				numberofmaterial = 3;
             _meshMaterials = new Material[numberofmaterial];
             _meshTextures = new Texture[numberofmaterial];
-            string sb = System.IO.Path.Combine(directory, _filetexture1);
+            string texturePath1 = System.IO.Path.Combine(directory, _filetexture1);
             _meshTextures[0] = null;
             // Texture names in the header are resolved against the mesh file's directory.
-            _meshTextures[1] = TextureLoader.FromFile(_device, sb);
+            _meshTextures[1] = TextureLoader.FromFile(_device, texturePath1);
             _meshMaterials[1] = whiteMaterial;
 			if (numberofmaterial==3) 
 			{
-				string sb2 = System.IO.Path.Combine(directory, _filetexture2);
-	            _meshTextures[2] = TextureLoader.FromFile(_device, sb2);
+				string texturePath2 = System.IO.Path.Combine(directory, _filetexture2);
+	            _meshTextures[2] = TextureLoader.FromFile(_device, texturePath2);
 	            _meshMaterials[2] = whiteMaterial;
 			}; 
 			record = r.ReadLine();							// lcenter lscale blockcenter
@@ -354,7 +354,7 @@ namespace ALRITRA
 			// must stay together or each face gets the wrong subset.
 			_mesh = new Mesh (_cFaces, _c3DPoints, MeshFlags.Managed, VertexFormats.Position ^ VertexFormats.Texture1, _device);
 
-			int [] attrs = (int[]) _mesh.LockAttributeBufferArray(0); //Generates an array containing the attribute information stored in the attribute buffer. 
+			int [] attrs = _mesh.LockAttributeBufferArray(LockFlags.None); //Generates an array containing the attribute information stored in the attribute buffer. 
 			int iTotal = indices.Length;
 			short h;
 			// Swapping the whole flat index array end to end reverses each triangle's winding and
@@ -370,8 +370,8 @@ namespace ALRITRA
 				attrs[_cFaces-1 - i] = ddddata[i].subset;					// to reverse the faces, only then the holes in the mesh are correctly patched
 
 			_mesh.UnlockAttributeBuffer(attrs);
-			_mesh.VertexBuffer.SetData(pt, 0, 0);
-			_mesh.IndexBuffer.SetData(indices, 0, 0);
+			_mesh.VertexBuffer.SetData(pt, 0, LockFlags.None);
+			_mesh.IndexBuffer.SetData(indices, 0, LockFlags.None);
 			// ComputeNormals needs room for normals in the vertex format, so the mesh is cloned
 			// with VertexFormats.Normal added before lighting can work.
 			Mesh mesh2 = _mesh.Clone(_mesh.Options.Value, _mesh.VertexFormat | VertexFormats.Normal, _device);
