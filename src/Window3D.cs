@@ -60,7 +60,7 @@ namespace ALRITRA
 		/// </summary>
 		public WorldWind.World GetWorld()
 		{
-			return (WorldWind.World) worldWindow.CurrentWorld;
+			return worldWindow.CurrentWorld;
 		}
 
 		/// <summary>
@@ -213,7 +213,7 @@ namespace ALRITRA
 				ALRITRA.Properties.Settings.Default.GliderOffsetRoll);
 			// The aircraft is added after the layer menus are built, so it never shows up as a map
 			// source.
-			worldWindow.CurrentWorld.RenderableObjects.Add((WorldWind.Renderable.RenderableObject)glider);
+			worldWindow.CurrentWorld.RenderableObjects.Add(glider);
 			worldWindow.DrawArgs.WorldCamera.CameraOnGlider = false;
 			worldWindow.ShowMenuBar(false);
 
@@ -225,8 +225,6 @@ namespace ALRITRA
 			// Must follow AvDb.Init, which supplies AvDb.currentWorld. With a vertical
 			// exaggeration of 3 this is the equatorial radius plus 6000.
 			CWaypoint.m_Altitude = (float)(AvDb.currentWorld.EquatorialRadius + WorldWind.World.Settings.VerticalExaggeration * 2000f);
-
-			string avDbPath = System.IO.Path.Combine(Form1.ExePath, "Data\\AvDb");
 
 			AvDb.LoadUserWaypointFiles();
 
@@ -887,9 +885,6 @@ namespace ALRITRA
 		private void EnsureVisible(BBox b)
 		{
 			COORDINATE c = b.Center();
-			double h = b.dNorth - b.dSouth;
-			double w = b.dEast - b.dWest;
-			double max = Math.Max(h, w);
 			worldWindow.GotoLatLonAltitude(c.dLat, c.dLon, 300000);
 		}
 
@@ -941,10 +936,10 @@ namespace ALRITRA
 		{
 			AvDb.renderObject.PerformSelectionAction(worldWindow.DrawArgs);
 
-			Object obj = AvDb.GetSelectedPointEntryDrag();
-			if (obj != null)
+			Object dragEntry = AvDb.GetSelectedPointEntryDrag();
+			if (dragEntry != null)
 			{
-				DoDragDrop(obj, DragDropEffects.Copy);
+				DoDragDrop(dragEntry, DragDropEffects.Copy);
 			}
 			else
 			{
@@ -1003,9 +998,9 @@ namespace ALRITRA
 		{
 			// Keys '0' through '8' set the exaggeration to that digit, for example '3' gives 3.0;
 			// '9' falls outside the test.
-			if (e.KeyChar >= (char) '0' && e.KeyChar < (char) '9')
+			if (e.KeyChar >= '0' && e.KeyChar < '9')
 			{
-				OnVerticalExagerationChange((float) (e.KeyChar - (char) '0'));
+				OnVerticalExagerationChange(e.KeyChar - '0');
 			}
 		}
 
